@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 namespace BasePlugin {
-	public class Depositfiles {
+	public class Depositfiles : Megaupload_Downloader.DwnPlugin, Megaupload_Downloader.AsyncStateReporter {
 		#region Fields and Regect
 		private static readonly Regex getCatch = new Regex(@"\.load\('/(get_file\.php\?fid=[^']+)'");
 		private static readonly Regex link = new Regex("<form action=\"([^\"]+)");

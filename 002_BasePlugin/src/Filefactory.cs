@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace BasePlugin
 {
-    public class Filefactory
+    public class Filefactory : DwnPlugin
     {
         public bool multiDownload
         {

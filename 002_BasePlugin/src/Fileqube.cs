@@ -19,7 +19,7 @@ namespace BasePlugin
         public static String[] catchLink(String url, String tempDir)
         {
             Uri uri = new Uri(url);
-            Socket s = Utilities.initSock(uri);
+            Socket s = Megaupload_Downloader.Func.initSock(uri);
     		s.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\n" +
     						"Host: " + uri.Host + "\r\n" +
     						"User-Agent: -\r\n" + "Connection: Close\r\n" +

@@ -19,7 +19,7 @@ namespace BasePlugin
         public static String[] catchLink(String url, String tempDir)
         {
             Uri uri = new Uri(url);
-            Socket s = Utilities.initSock(uri);
+            Socket s = Megaupload_Downloader.Func.initSock(uri);
     		s.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\n" +
     						"Host: " + uri.Host + "\r\n" +
     						"User-Agent: -\r\n" + "Connection: Close\r\n" +
@@ -38,10 +38,10 @@ namespace BasePlugin
             fileName = fileName.Remove(fileName.LastIndexOf(" -")).Substring(8) + ".flv";
     		flashVars = flashVars.Substring(flashVars.IndexOf("=")+1); // GetFlashPlayer('
     		
-    		flashVars = Utilities.urlUnescape(flashVars);
+    		flashVars = Megaupload_Downloader.Func.urlUnescape(flashVars);
     				
     		uri = new Uri(flashVars);
-    		s = Utilities.initSock(uri);
+    		s = Megaupload_Downloader.Func.initSock(uri);
     		
     		s.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\n" +
     						"Host: " + uri.Host + "\r\n" +
@@ -57,7 +57,7 @@ namespace BasePlugin
             flashVars = data.Remove(data.IndexOf(".flv")+4);
             
             flashVars = flashVars.Substring(flashVars.IndexOf("video_id=")+9);
-      		flashVars = Utilities.urlUnescape(flashVars);
+      		flashVars = Megaupload_Downloader.Func.urlUnescape(flashVars);
       		
       		return new String[]{flashVars, "", "", fileName};
         }

@@ -62,8 +62,9 @@ namespace Megaupload_Downloader
 		internal static DEntry[] getDownloadEntries()
 		{
 			string entries = null;
-			if (File.Exists(Settings.Default.currentDownFile))
-				entries = File.ReadAllText(Settings.Default.currentDownFile);
+			string file = Path.IsPathRooted(Settings.Default.currentDownFile) ? Settings.Default.currentDownFile : (Program.appPath + Settings.Default.currentDownFile);
+			if (File.Exists(file))
+				entries = File.ReadAllText(file);
 			else
 				entries = "";
 			if(entries == "" || entries == null)

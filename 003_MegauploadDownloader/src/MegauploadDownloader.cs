@@ -20,7 +20,7 @@ namespace Megaupload_Downloader
 		//same flag is evaluated during closing event
 		
 		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-		private struct COPYDATASTRUCT
+		internal struct COPYDATASTRUCT
 		{
 			/// <summary>
 			/// Field order and sequential layout follow the Win32 COPYDATASTRUCT, since LParam is

@@ -660,7 +660,7 @@ namespace Megaupload_Downloader.Controls
                                 l.down.stopDownload();
                         }
                     }
-                    else if (l.down.State == Download.Stato.Unknown)
+                    else if (l.down.State == Download.Stato.Stopped)
                         this.startSelectedDownload();
                 }
             }
@@ -826,7 +826,7 @@ namespace Megaupload_Downloader.Controls
                     gr2.DrawImage(Resources.accept, 1, p + 1, 16, 16);
                 else if (l.down.State == Download.Stato.Downloading)
                     gr2.DrawImage(Resources.download, 1, p + 1, 16, 16);
-                else if (l.down.State == Download.Stato.Unknown)
+                else if (l.down.State == Download.Stato.Stopped)
                 {
                     if (l.down.Validated)
                         gr2.DrawImage(Resources.link_ok, 1, p + 1, 16, 16);
@@ -1046,7 +1046,7 @@ namespace Megaupload_Downloader.Controls
                     inv.Y += off + margin;
                     // Remaining bytes divided by bytes per second; needs a known length, non-zero
                     // speed and a state other than Unknown.
-                    gr.DrawString(show.Speed > 0 && show.DownloadLength > 0 && show.State != Download.Stato.Unknown ? Func.getSecondsFormat((int)((show.DownloadLength-show.Downloaded) / show.Speed)) : "N/A",
+                    gr.DrawString(show.Speed > 0 && show.DownloadLength > 0 && show.State != Download.Stato.Stopped ? Func.getSecondsFormat((int)((show.DownloadLength-show.Downloaded) / show.Speed)) : "N/A",
                         f, Brushes.Black,
                         new Rectangle(inv, dim), sf);
                     inv.Y += off + margin;
@@ -1056,7 +1056,7 @@ namespace Megaupload_Downloader.Controls
                     gr.DrawString(Func.getSecondsFormat(
                         (show.State == Download.Stato.Complete ||
                         show.State == Download.Stato.Broken ||
-                        show.State == Download.Stato.Unknown ?
+                        show.State == Download.Stato.Stopped ?
                         show.StartTime :
                         Environment.TickCount - show.StartTime) / 1000), 
                         f, Brushes.Black,
@@ -1278,7 +1278,7 @@ namespace Megaupload_Downloader.Controls
                     // Anything already begun is resumed. New or finished links start again only
                     // when their host is free, and a host that allows one download at a time is
                     // then marked busy.
-                    if (l.down.State != Download.Stato.Unknown && l.down.State != Download.Stato.Complete)
+                    if (l.down.State != Download.Stato.Stopped && l.down.State != Download.Stato.Complete)
                         l.down.resumeDownload();
                     else if (!this.activeServers.Contains(l.down.Host))
                     {
@@ -1314,7 +1314,7 @@ namespace Megaupload_Downloader.Controls
             if (c)
                 return;
             foreach (downLink l in this.downloads)
-                if (l.down.State != Download.Stato.Unknown)
+                if (l.down.State != Download.Stato.Stopped)
                     l.down.stopDownload();
         }
 
@@ -1323,7 +1323,7 @@ namespace Megaupload_Downloader.Controls
             // Unknown and paused links start in list order; a host that allows one download at a
             // time takes only the first of them in a pass.
             foreach (downLink l in downloads)
-                if (l.down.State == Download.Stato.Unknown || l.down.State == Download.Stato.Paused)
+                if (l.down.State == Download.Stato.Stopped || l.down.State == Download.Stato.Paused)
                     if (!this.activeServers.Contains(l.down.Host))
                     {
                         if (!l.down.SupportsMultipleDownloads)
@@ -1427,12 +1427,12 @@ namespace Megaupload_Downloader.Controls
             if(this.isSomethingSelected)
             {
                 foreach(downLink l in this.downloads)
-                    if(l.down.State==Download.Stato.Unknown && l.selected)
+                    if(l.down.State==Download.Stato.Stopped && l.selected)
                         l.down.isValid(true);
             }
             else
                 foreach(downLink a in this.downloads)
-                    if(a.down.State==Download.Stato.Unknown)
+                    if(a.down.State==Download.Stato.Stopped)
                         a.down.isValid(true);
         }
 
