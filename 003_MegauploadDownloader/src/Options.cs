@@ -27,10 +27,11 @@ namespace Megaupload_Downloader
 			{
 				Text = text;
 				AutoSize = true;
+				AutoSizeMode = AutoSizeMode.GrowAndShrink;
 				Items.FlowDirection = FlowDirection.TopDown;
 				Items.AutoSize = true;
 				Items.WrapContents = false;
-				Items.Dock = DockStyle.Fill;
+				Items.Location = new Point(6, 18);
 				Controls.Add(Items);
 			}
 		}
