@@ -236,4 +236,58 @@ public class MainWindowTests : IDisposable
         var downloads = (System.Collections.IList)Get<object>(List, "downloads");
         Assert.True(Ui.Pump(() => downloads.Cast<object>().All(l => ((Download)l.GetType().GetField("down").GetValue(l)).Validated), 5000));
     }
+
+    /// <summary>Types the file name into the file dialog that shows next and confirms it.</summary>
+    static void Choose(string file, string button, Action open)
+    {
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                var name = All(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                var ok = All(f).OfType<Button>().FirstOrDefault(c => c.Text.Replace("&", "") == button);
+                if (name != null && ok != null) { timer.Stop(); name.Text = file; ok.PerformClick(); return; }
+            }
+        };
+        timer.Start();
+        open();
+        timer.Dispose();
+    }
+
+    [Fact]
+    public void ExportedListOpensAgain()
+    {
+        Open();
+        Add("http://a.example/1", "http://a.example/2");
+        Choose(root + "list.dwn", "Save", () => Get<ToolStripMenuItem>(form, "esportaElencoFileToolStripMenuItem").PerformClick());
+        Assert.Equal("http://a.example/1\nhttp://a.example/2\n", File.ReadAllText(root + "list.dwn"));
+        form.updateClosing = true; form.Close(); form.Dispose();
+        Settings.Default.currentDownFile = root + "other.dat";
+        Open();
+        Choose(root + "list.dwn", "Open", () => Get<ToolStripMenuItem>(form, "apriElencoFileToolStripMenuItem").PerformClick());
+        Assert.Equal(new[] { "http://a.example/1", "http://a.example/2" }, Links());
+    }
+
+    [Fact]
+    public void UpdaterFetchesTheNewFile()
+    {
+        var update = Enumerable.Range(0, 50000).Select(i => (byte)i).ToArray();
+        string target = Program.appPath + "updater.exe";
+        Program.mainFormHandle = Open().Handle;
+        using (var server = new LocalServer(r => LocalServer.File(r, update)))
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                try { if (File.ReadAllBytes(target).Length < update.Length) return; } catch (IOException) { return; }
+                foreach (var u in Application.OpenForms.OfType<Updater>().ToArray()) { timer.Stop(); u.Close(); }
+            };
+            timer.Start();
+            Updater.ShowDialog(server.Url + "/new.exe");
+            timer.Dispose();
+        }
+        Assert.Equal(update, File.ReadAllBytes(target));
+        File.Delete(target);
+    }
 }
