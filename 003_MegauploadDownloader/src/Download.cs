@@ -432,7 +432,7 @@ namespace Megaupload_Downloader{
 					this.sock=((DwnPlugin)this.plugin).resume(file.Length,this.BaseUrl,(Path.IsPathRooted(Properties.Settings.Default.utilityDir)?Properties.Settings.Default.utilityDir:Program.appPath+Properties.Settings.Default.utilityDir));
 				}catch(Exception){
 					this.sock=Func.initSock(baseUrl);
-					this.sock.Send(Encoding.ASCII.GetBytes("GET "+this.baseUrl.PathAndQuery+" HTTP/1.1\r\nHost:"+this.baseUrl.Host+"\r\nUser-Agent: -\r\nConnection: Close\r\nRange: bytes="+this.downloaded.ToString()+"-\r\n\r\n"));
+					this.sock.Send(Encoding.ASCII.GetBytes("GET "+this.baseUrl.PathAndQuery+" HTTP/1.1\r\nHost:"+this.baseUrl.Host+"\r\nUser-Agent: -\r\nConnection: Close\r\nRange: bytes="+file.Length.ToString()+"-\r\n\r\n"));
 				}
 				string Headers="";
 				int ret=0;
@@ -483,6 +483,7 @@ namespace Megaupload_Downloader{
 				for(this.Waiting=Properties.Settings.Default.retryWait;this.Waiting>0 && state==Stato.Waiting;this.Waiting--) Thread.Sleep(1000);
 				this.waiting=0;
 				if(this.state==Stato.Waiting){
+					this.state=Stato.Stopped;
 					this.startDownloadAsync();
 				}
 				return;
@@ -549,7 +550,7 @@ namespace Megaupload_Downloader{
 					this.State=Stato.Waiting;
 					for(this.Waiting=Properties.Settings.Default.retryWait;this.waiting>0 && state==Stato.Waiting;this.Waiting--) Thread.Sleep(1000);
 					this.waiting=0;
-					if(this.state==Stato.Waiting) this.startDownloadAsync();
+					if(this.state==Stato.Waiting){ this.state=Stato.Stopped; this.startDownloadAsync(); }
 				}
 				if(this.download!=null)
 					this.download.Abort();
