@@ -290,4 +290,18 @@ public class MainWindowTests : IDisposable
         Assert.Equal(update, File.ReadAllBytes(target));
         File.Delete(target);
     }
+
+    [Fact]
+    public void SavedSettingsComeBackWhole()
+    {
+        Settings.Default.Save();
+        string file = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData))
+            .GetFiles("user.config", SearchOption.AllDirectories).OrderBy(f => f.LastWriteTime).Last().FullName;
+        File.Delete(file);
+        Settings.Default.Reload();
+        Settings.Default.lang = Settings.Default.tempDir == "Temp/" ? "English" : "";
+        Settings.Default.Save();
+        Assert.Contains("<value>Temp/</value>", File.ReadAllText(file));
+        Assert.Contains("<value>English</value>", File.ReadAllText(file));
+    }
 }

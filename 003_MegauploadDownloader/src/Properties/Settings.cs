@@ -6,6 +6,15 @@ namespace Megaupload_Downloader.Properties {
         
         private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
         
+        public Settings() {
+            // Mono writes a value still at its default as an empty string: every value is set once
+            // more before a save, so the file holds it as it is.
+            this.SettingsSaving += delegate {
+                foreach (global::System.Configuration.SettingsPropertyValue value in this.PropertyValues)
+                    value.PropertyValue = value.PropertyValue;
+            };
+        }
+        
         public static Settings Default {
             get {
                 return defaultInstance;
