@@ -21,13 +21,7 @@ public class PluginTests
     static DwnPlugin P(string server)
     {
         if (Program.downloadCatchers.Count == 0)
-        {
-            // xunit runs a shadow copy of the assemblies: the plugins folder stays beside the built Tests.dll.
-            string built = Path.GetDirectoryName(new Uri(typeof(PluginTests).Assembly.CodeBase).LocalPath) + "/plugins/", dir = Program.appPath + "plugins/";
-            Directory.CreateDirectory(dir);
-            foreach (var f in Directory.GetFiles(built)) if (!File.Exists(dir + Path.GetFileName(f))) File.Copy(f, dir + Path.GetFileName(f));
             Program.loadPlugins();
-        }
         return (DwnPlugin)Program.downloadCatchers[server];
     }
 
