@@ -11,14 +11,14 @@ namespace Megaupload_Downloader
 		public License()
 		{
 			Text = Program.Lang["License"];
-			ClientSize = new Size(360, 130);
+			ClientSize = new Size(400, 150);
 			Label about = new Label();
 			about.Location = new Point(10, 34);
-			about.Size = new Size(340, 60);
+			about.Size = new Size(380, 80);
 			about.Text = Application.ProductName + "\n" + Program.Lang["Version"] + " " + typeof(Program).Assembly.GetName().Version + "\n\n" + Program.Lang["LicenseText"];
 			Button ok = new Button();
 			ok.Text = Program.Lang["OK"];
-			ok.Location = new Point(275, 98);
+			ok.Location = new Point(315, 118);
 			ok.Click += delegate { Close(); };
 			Controls.Add(about);
 			Controls.Add(ok);
