@@ -225,6 +225,15 @@ public class MainWindowTests : IDisposable
         scroller = Get<System.Drawing.Rectangle>(List, "scrollerSection");
         Call(List, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, scroller.X + 5, List.Height / 2, 0));
         Assert.True(Ui.Pump(() => !hidden() && Get<System.Drawing.Rectangle>(List, "scrollerSection").X < List.Width - 100, 5000));
+        // Dragging the grip 100 px to the left widens the panel to the pointer (less the 20 px strip).
+        scroller = Get<System.Drawing.Rectangle>(List, "scrollerSection");
+        int width = Settings.Default.infoWidth, y = List.Height / 2;
+        Call(List, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, scroller.X + 19, y, 0));
+        Call(List, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, scroller.X + 19, y, 0));
+        Call(List, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, scroller.X - 81, y, 0));
+        Call(List, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, scroller.X - 81, y, 0));
+        Assert.Equal(List.Width - (scroller.X - 81) - 20, Settings.Default.infoWidth);
+        Assert.Equal(scroller.X - (Settings.Default.infoWidth - width), Get<System.Drawing.Rectangle>(List, "scrollerSection").X);
     }
 
     [Fact]
