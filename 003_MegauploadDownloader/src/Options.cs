@@ -91,8 +91,7 @@ namespace Megaupload_Downloader
 		public void Save()
 		{
 			foreach (KeyValuePair<string, object> option in GetGroupOptions(main))
-				if (!Settings.Default[option.Key].Equals(Convert.ChangeType(option.Value, Settings.Default[option.Key].GetType())))
-					Settings.Default[option.Key] = Convert.ChangeType(option.Value, Settings.Default[option.Key].GetType());
+				Settings.Default[option.Key] = Convert.ChangeType(option.Value, Settings.Default[option.Key].GetType());
 			Settings.Default.Save();
 			foreach (KeyValuePair<Group, OptionType> plugin in pluginGroups)
 				plugin.Value.setOptions(GetGroupOptions(plugin.Key));
