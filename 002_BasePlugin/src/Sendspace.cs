@@ -11,7 +11,7 @@ namespace BasePlugin {
 			Uri uri = new Uri(url);
 			Socket soc = Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("POST " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Host +
-				"\r\nUser-Agent: -Connection: Close\r\nContent-Type: application/x-www-form-urlencoded\r\n" +
+				"\r\nUser-Agent: -\r\nConnection: Close\r\nContent-Type: application/x-www-form-urlencoded\r\n" +
 				"Content-Length: 37\r\n\r\ndownload=%C2%A0REGULAR+DOWNLOAD%C2%A0"
 			));
 			string temp = "";
@@ -40,7 +40,7 @@ namespace BasePlugin {
 			Uri uri = new Uri(url);
 			Socket soc = Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("POST " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Host +
-				"\r\nUser-Agent: -Connection: Close\r\nContent-Type: application/x-www-form-urlencoded\r\n" +
+				"\r\nUser-Agent: -\r\nConnection: Close\r\nContent-Type: application/x-www-form-urlencoded\r\n" +
 				"Content-Length: 37\r\n\r\ndownload=%C2%A0REGULAR+DOWNLOAD%C2%A0"
 			));
 			string temp = "";

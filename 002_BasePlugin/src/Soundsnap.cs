@@ -11,7 +11,7 @@ namespace BasePlugin {
 			Uri uri = new Uri(url);
 			Socket soc = Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Host +
-				"\r\nUser-Agent: -" + "Connection: Close\r\n\r\n"
+				"\r\nUser-Agent: -\r\n" + "Connection: Close\r\n\r\n"
 			));
 			string temp = "";
 			byte[] buffer = new byte[soc.ReceiveBufferSize];
@@ -30,7 +30,7 @@ namespace BasePlugin {
 			Uri uri = new Uri(url);
 			Socket soc = Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Host +
-				"\r\nUser-Agent: -" + "Connection: Close\r\n\r\n"
+				"\r\nUser-Agent: -\r\n" + "Connection: Close\r\n\r\n"
 			));
 			string temp = "";
 			byte[] buffer = new byte[soc.ReceiveBufferSize];
