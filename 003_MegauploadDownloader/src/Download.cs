@@ -292,6 +292,7 @@ namespace Megaupload_Downloader{
 				}else if(toGet[0].ToLower()=="broken"){
 					this.State=Stato.Broken;
 					this.OnDownloadComplete(this);
+					return;
 				}
 				System.Uri newUrl=new System.Uri(toGet[0]);
 				if(toGet[0][0]=='\r'){
