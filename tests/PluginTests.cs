@@ -117,6 +117,7 @@ public class PluginTests
             ["uploading.com"] = "<h2>File not found</h2>" };
         using (var s = new LocalServer(r => LocalServer.Page(r.Path.EndsWith("/gone") ? gone[r.Path.Split('/')[1]]
             : "<button type=\"button\" onclick=\"if(typeof(gospunk) == 'function') gospunk();$('!downloadform').submit();\">Download</button></body>")))
+        {
             foreach (var g in gone)
             {
                 var p = P(g.Key);
@@ -124,6 +125,9 @@ public class PluginTests
                 Assert.False(p.isValid(s.Url + "/" + g.Key + "/gone"));
                 Assert.Equal("broken", p.catchLink(s.Url + "/" + g.Key + "/gone", "")[0], ignoreCase: true); // Uploading says BROKEN
             }
+            // Each asks the server to close, so reading to the end doesn't wait on a kept-alive connection.
+            Assert.All(s.Requests, r => Assert.Contains("\r\nConnection: Close\r\n", r.Head));
+        }
     }
 
     [Fact]
@@ -142,6 +146,11 @@ public class PluginTests
                 d.startDownloadAsync();
                 Assert.True(Ui.Pump(() => d.State == Download.Stato.Complete));
                 Assert.Equal(content, File.ReadAllBytes(Settings.Default.downDir + "Clip & Co.flv"));
+                // A link the plugin finds removed ends broken, and that is no error.
+                var gone = new Download(s.Url + "/gone", owner);
+                gone.startDownload();
+                Assert.Equal(Download.Stato.Broken, gone.State);
+                Assert.Equal(0, gone.Error);
             }
             finally { Program.downloadCatchers.Remove("127.0.0.1"); }
 
@@ -155,7 +164,7 @@ public class PluginTests
     }
 
     [Fact]
-    public void ImportOffersThePluginServersAndTakesLinksOfTheCheckedOnes()
+    public void ImportOffersThePluginServersAndTakesTheLinksOfTheCheckedOnesFromAPage()
     {
         P("www.youtube.com");
         var keys = Program.downloadCatchers.Keys.ToArray();
@@ -165,7 +174,8 @@ public class PluginTests
             var list = (CheckedListBox)typeof(Import).GetField("servers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(import);
             Assert.Equal(keys, list.CheckedItems.Cast<string>());
             list.SetItemChecked(list.Items.IndexOf("www.sendspace.com"), false);
-            import.ImportFromText("see http://www.sendspace.com/file/x1 and http://www.youtube.com/watch?v=ab9 too");
+            using (var page = new LocalServer(r => LocalServer.Page("see http://www.sendspace.com/file/x1 and http://www.youtube.com/watch?v=ab9 too")))
+                import.ImportFromText(import.getPage(page.Url + "/links.html"));
             Assert.Equal(new[] { "http://www.youtube.com/watch?v=ab9" }, import.ReturnVal);
         }
     }
@@ -189,5 +199,14 @@ public class PluginTests
             }
             finally { ((OptionType)yt).setOptions(before); }
         }
+    }
+
+    [Fact]
+    public void FilefactoryScriptCutFromItsPageEvaluatesToTheLink()
+    {
+        var utilities = P("www.filefactory.com").GetType().Assembly.GetType("BasePlugin.Utilities");
+        var page = "<script>var a = 'http://127.0.0.1/d';\nvar f = function() { return a + 'l/' + ['abc', 'name.zip'].join('/'); };\nf();</script>";
+        var js = System.Text.RegularExpressions.Regex.Match(page, "var.*\\(\\);", System.Text.RegularExpressions.RegexOptions.Singleline).Value; // catchLink's cut
+        Assert.Equal("http://127.0.0.1/dl/abc/name.zip", utilities.GetMethod("javaEvalutate").Invoke(null, new object[] { js }).ToString());
     }
 }
