@@ -25,13 +25,13 @@ public class PluginTests
         return (DwnPlugin)Program.downloadCatchers[server];
     }
 
-    /// <summary>Youtube's host: /watch offers each quality (linkReg reads a link only when ',' follows it,
-    /// so the last, 17, is never offered), /gone is a 303, videoplayback redirects to /v/..., the video.</summary>
+    /// <summary>Youtube's host: /watch offers each quality, /gone is a 303, videoplayback redirects to
+    /// /v/..., the video.</summary>
     static LocalServer Youtube()
     {
         LocalServer s = null;
         return s = new LocalServer(r => r.Path.StartsWith("/watch") ? LocalServer.Page("<title>YouTube - Clip &amp; Co</title><script>var swfConfig = {\"fmt_url_map\": \""
-                + string.Join(",", new[] { "37", "22", "35", "18", "5", "17" }.Select(i => i + "|" + s.Url.Replace("/", "\\/") + "\\/videoplayback?itag=" + i + "\\u0026id=7"))
+                + string.Join(",", new[] { "37", "22", "35", "18", "5" }.Select(i => i + "|" + s.Url.Replace("/", "\\/") + "\\/videoplayback?itag=" + i + "\\u0026id=7"))
                 + "\", \"fmt_list\": \"37\\/1920x1080\\/9\\/0\\/115,22\\/1280x720\\/9\\/0\\/115,35\\/854x480\\/9\\/0\\/115,18\\/640x360\\/9\\/0\\/115,5\\/320x240\\/7\\/0\\/0\"};\nyt.flash.update(swfConfig, false);</script>")
             : r.Path == "/gone" ? LocalServer.Page("", "303 See Other", "Location: /\r\n")
             : r.Path.StartsWith("/videoplayback") ? LocalServer.Page("", "302 Found", "Location: /v" + r.Path + "\r\n")
@@ -192,10 +192,10 @@ public class PluginTests
             var before = Options.GetGroupOptions(g);
             try
             {
-                All(g).OfType<ComboBox>().Single(c => c.Name == "Quality").SelectedItem = "360p";
+                All(g).OfType<ComboBox>().Single(c => c.Name == "Quality").SelectedItem = "240p";
                 options.Save();
                 using (var s = Youtube())
-                    Assert.Equal(s.Url + "/v/videoplayback?itag=18&id=7", yt.catchLink(s.Url + "/watch?v=1", "")[0]);
+                    Assert.Equal(s.Url + "/v/videoplayback?itag=5&id=7", yt.catchLink(s.Url + "/watch?v=1", "")[0]);
             }
             finally { ((OptionType)yt).setOptions(before); }
         }

@@ -12,7 +12,7 @@ namespace BasePlugin {
 	public class Youtube:DwnPlugin, OptionType, IconType {
 		public static readonly Regex linksReg = new Regex(@"""fmt_url_map"": ""([^""]+)");
 		public static readonly Regex nameReg = new Regex(@"<title>[^\-]+\-([^<]+)", RegexOptions.IgnorePatternWhitespace | RegexOptions.Singleline);
-		public static readonly Regex linkReg = new Regex(@"(\d+)\|([^,""]+)[,""]");
+		public static readonly Regex linkReg = new Regex(@"(\d+)\|([^,""]+)(?:[,""]|$)");
 		public static readonly Regex infoReg = new Regex("\"fmt_list\": \"([^\"]+)");
 		public static readonly Regex loadReg = new Regex(@"(\d+)\\/\d+x(\d+)[^,""]");
 		private struct ytq {
