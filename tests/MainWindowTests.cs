@@ -95,7 +95,14 @@ public class MainWindowTests : IDisposable
     public void LinksComeFromEveryAddCommand()
     {
         Open();
-        Action<string> clip = t => Clipboard.SetText(t);
+        // Copied in another program, as from a browser: xclip owns the clipboard.
+        Action<string> clip = t =>
+        {
+            var copy = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xclip", "-selection clipboard") { UseShellExecute = false, RedirectStandardInput = true });
+            copy.StandardInput.Write(t);
+            copy.StandardInput.Close();
+            copy.WaitForExit();
+        };
         clip("see http://a.example/1 and http://a.example/2");
         Call(form, "this_OnKeyDown", form, new KeyEventArgs(Keys.Control | Keys.V));
         Assert.Equal(2, List.DownloadCount);

@@ -179,7 +179,7 @@ namespace Megaupload_Downloader
 		{
 			string clipboard = "";
 
-			if (Clipboard.ContainsData("HTML Format"))
+			if (Clipboard.GetData("HTML Format") != null)
 			{
 				clipboard = (string)Clipboard.GetData("HTML Format").ToString();
 			
@@ -362,7 +362,7 @@ namespace Megaupload_Downloader
 		{
 			string clipboard = "";
 
-			if (Clipboard.ContainsData("HTML Format"))
+			if (Clipboard.GetData("HTML Format") != null)
 			{
 				clipboard = (string)Clipboard.GetData("HTML Format").ToString();
 			

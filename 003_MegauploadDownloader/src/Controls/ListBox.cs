@@ -1335,7 +1335,7 @@ namespace Megaupload_Downloader.Controls
         private void pasteLinkFromClipboard()
         {
             String text = "";
-            if (Clipboard.ContainsData(DataFormats.Html))
+            if (Clipboard.GetData(DataFormats.Html) != null)
             {
                 text = Clipboard.GetData(DataFormats.Html).ToString();
                 Match m = Regex.Match(text, "StartHTML\\:([0-9]*)(.)*EndHTML\\:([0-9]*)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
