@@ -286,24 +286,21 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
-    public void UpdaterFetchesTheNewFile()
+    public void UpdateFetchesTheNewFileStartsItAndCloses()
     {
-        var update = Enumerable.Range(0, 50000).Select(i => (byte)i).ToArray();
+        // The registry tool stands for the new version: without arguments it does nothing.
+        var update = File.ReadAllBytes(Program.appPath + "ConsoleApplication1.exe");
         string target = Program.appPath + "updater.exe";
         Program.mainFormHandle = Open().Handle;
-        using (var server = new LocalServer(r => LocalServer.File(r, update)))
+        string newFile = null;
+        using (var server = new LocalServer(r => r.Path.EndsWith("version.txt") ? LocalServer.Page("9.9.0.0\n" + newFile) : LocalServer.File(r, update)))
         {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                try { if (File.ReadAllBytes(target).Length < update.Length) return; } catch (IOException) { return; }
-                foreach (var u in Application.OpenForms.OfType<Updater>().ToArray()) { timer.Stop(); u.Close(); }
-            };
-            timer.Start();
-            Updater.ShowDialog(server.Url + "/new.exe");
-            timer.Dispose();
+            newFile = server.Url + "/new.exe";
+            Settings.Default.updateUrl = server.Url + "/version.txt";
+            Answer("Yes", () => { Get<ToolStripMenuItem>(form, "controllaAggiornamentiToolStripMenuItem").PerformClick(); Ui.Pump(() => form.IsDisposed); });
         }
         Assert.Equal(update, File.ReadAllBytes(target));
+        Assert.True(form.IsDisposed);
         File.Delete(target);
     }
 

@@ -521,7 +521,8 @@ namespace Megaupload_Downloader
         void controllaAggiornamentiToolStripMenuItem_Click(object sender, EventArgs e)
         {
         	// Program.Update(true) runs on a thread-pool thread. The callback runs there too, so
-        	// re-enabling the menu item has to go through Invoke.
+        	// re-enabling the menu item has to go through Invoke. Once the updater has started the
+        	// new version, the window closes there, as File > Exit does.
         	AsyncUpdateDelegate updt = new AsyncUpdateDelegate(Program.Update);
         	ToolStripMenuItem thi = (ToolStripMenuItem)sender;
         	
@@ -532,6 +533,8 @@ namespace Megaupload_Downloader
         	updt.BeginInvoke(true,new AsyncCallback(delegate(IAsyncResult ar) {
 				Invoke(new genericHandler(delegate() {
 					thi.Enabled = true;
+					if (updateClosing)
+						Close();
 				}));
 			}),null);
         }

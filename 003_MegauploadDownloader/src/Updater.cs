@@ -79,7 +79,7 @@ namespace Megaupload_Downloader
 			m.updateClosing = true;
 			fw.Close();
 			Process.Start(Program.appPath + "updater.exe");
-			Application.Exit();
+			Invoke(new genericHandler(Close));
 		}
 	}
 }
