@@ -562,13 +562,13 @@ namespace Megaupload_Downloader{
 				return;
 			}
 			this.tempName="";
-			this.downloaded=0;
 			this.OnDownloadAbort(this);
 			this.State=Stato.Stopped;
 			if(this.starter!=null) 
 				this.starter.Abort();
 			if(this.download!=null) 
 				this.download.Abort();
+			this.downloaded=0;
 		}
 		public void pauseDownload(){
 			if(this.state==Stato.Broken){
