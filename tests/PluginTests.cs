@@ -77,6 +77,8 @@ public class PluginTests
             Assert.Equal("broken", yt.catchLink(s.Url + "/gone", "")[0]);
             Assert.True(yt.isValid(s.Url + "/watch?v=1"));
             Assert.False(yt.isValid(s.Url + "/gone"));
+            Assert.Equal("", yt.catchLink(s.Url + "/none", "")[0]); // a page that offers no video
+            Assert.Null(yt.resume(100, s.Url + "/gone", ""));
             Resumes(yt, s, s.Url + "/watch?v=1");
         }
 
@@ -91,6 +93,7 @@ public class PluginTests
             Assert.Equal("broken", ss.catchLink(sp.Url + "/file/gone", "")[0]);
             Assert.True(ss.isValid(sp.Url + "/file/abc"));
             Assert.False(ss.isValid(sp.Url + "/file/gone"));
+            Assert.Null(ss.resume(100, sp.Url + "/file/gone", ""));
             Resumes(ss, sp, sp.Url + "/file/abc");
         }
 
@@ -125,6 +128,7 @@ public class PluginTests
                 Assert.False(p.isValid(s.Url + "/" + g.Key + "/gone"));
                 Assert.Equal("broken", p.catchLink(s.Url + "/" + g.Key + "/gone", "")[0], ignoreCase: true); // Uploading says BROKEN
             }
+            Assert.Null(P("depositfiles.com").resume(100, s.Url + "/depositfiles.com/gone", ""));
             // Each asks the server to close, so reading to the end doesn't wait on a kept-alive connection.
             Assert.All(s.Requests, r => Assert.Contains("\r\nConnection: Close\r\n", r.Head));
         }

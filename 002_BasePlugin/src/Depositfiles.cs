@@ -48,7 +48,7 @@ namespace BasePlugin {
 
 		public Socket resume(long downloaded, string url, string tempDir) {
 			string[] s = catchLink(url, tempDir);
-			if(s[0] == "") return null;
+			if(s[0] == "" || s[0] == "broken") return null;
 			Uri uri = new Uri(s[0]);
 			Socket soc = Megaupload_Downloader.Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\nHost:" + uri.Host +

@@ -123,6 +123,7 @@ namespace BasePlugin {
 					data = b == 32 ? "" : links[q[b]];
 				} else data = "";
 			}
+			if(data == "") return new string[] { "", "" };
 			Utilities.getRedirect(data.Replace("videoplayback", "generate_204"), false); //this will simulate the display in the player
 			return new string[] { Utilities.getRedirect(data, false), "", "", HttpUtility.HtmlDecode(nameReg.Match(temp).Groups[1].Value.Trim()) + ".flv" };
 		}
@@ -163,7 +164,7 @@ namespace BasePlugin {
 		}
 		public Socket resume(long downloaded, string url, string tempDir) {
 			string[] s = catchLink(url, tempDir);
-			if(s[0] == "") return null;
+			if(s[0] == "" || s[0] == "broken") return null;
 			Uri uri = new Uri(s[0]);
 			Socket soc = Func.initSock(uri);
 			soc.Send(Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.1\r\nHost:" + uri.Host +
