@@ -85,6 +85,8 @@ public class PluginTests
         var ss = P("www.sendspace.com");
         LocalServer sp = null;
         using (sp = new LocalServer(r => r.Path == "/file/abc" ? LocalServer.Page("<a id=\"downlink\" class=\"mango\" href=\"" + sp.Url + "/dl/abc/song.mp3\">")
+            : r.Path == "/file/tls" ? LocalServer.Page("<a id=\"downlink\" class=\"mango\" href=\"" + sp.Url + "/dl/tls\">")
+            : r.Path == "/dl/tls" ? LocalServer.Page("", "302 Found", "Location: https://127.0.0.1/f/song.mp3\r\n")
             : r.Path.StartsWith("/dl/") ? LocalServer.Page("", "302 Found", "Location: " + sp.Url + "/f/song.mp3\r\n")
             : r.Path == "/f/song.mp3" ? LocalServer.File(r, content) : LocalServer.Page("<span>Sorry, the file you requested is not available.</span>")))
         {
@@ -93,6 +95,7 @@ public class PluginTests
             Assert.Equal("broken", ss.catchLink(sp.Url + "/file/gone", "")[0]);
             Assert.True(ss.isValid(sp.Url + "/file/abc"));
             Assert.False(ss.isValid(sp.Url + "/file/gone"));
+            Assert.Equal("https://127.0.0.1/f/song.mp3", ss.catchLink(sp.Url + "/file/tls", "")[0]);
             Assert.Null(ss.resume(100, sp.Url + "/file/gone", ""));
             Resumes(ss, sp, sp.Url + "/file/abc");
         }

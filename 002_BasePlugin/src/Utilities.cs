@@ -22,7 +22,7 @@ namespace BasePlugin {
 			}
 			if(!temp.ToLower().Contains("\r\nlocation:")) return oldUrl;
 			temp = Regex.Match(temp, @"\r\nlocation: ([^\r]*)\r\n", RegexOptions.IgnoreCase).Groups[1].Value;
-			if(!temp.StartsWith("http://")) {
+			if(!temp.StartsWith("http://") && !temp.StartsWith("https://")) {
 				temp = oldUrl.Remove(oldUrl.IndexOf('/', 8)) + temp;
 			}
 			return recursively ? getRedirect(temp, true) : temp;
