@@ -132,6 +132,8 @@ public class PluginTests
                 Assert.Equal("broken", p.catchLink(s.Url + "/" + g.Key + "/gone", "")[0], ignoreCase: true); // Uploading says BROKEN
             }
             Assert.Null(P("depositfiles.com").resume(100, s.Url + "/depositfiles.com/gone", ""));
+            foreach (var c in new[] { "Fileqube", "Livevideo" }) // a page without their link
+                Assert.Equal("broken", ((string[])P("www.youtube.com").GetType().Assembly.GetType("BasePlugin." + c).GetMethod("catchLink").Invoke(null, new object[] { s.Url + "/x", "" }))[0]);
             // Each asks the server to close, so reading to the end doesn't wait on a kept-alive connection.
             Assert.All(s.Requests, r => Assert.Contains("\r\nConnection: Close\r\n", r.Head));
         }

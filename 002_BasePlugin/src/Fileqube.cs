@@ -33,7 +33,9 @@ namespace BasePlugin
     		while ((bytesReceived = s.Receive(buffer, buffer.Length, SocketFlags.None)) > 0 && !data.Contains("Download file</strong></a>"))
                     data += Encoding.ASCII.GetString(buffer, 0, bytesReceived);
 
-            string href = Regex.Match(data, "href=\"[^\"]*\" target=\"_top\" style=\"color\\:#333333;\" onclick=\"urchinTracker \\('/download'\\);\"><strong>Download file</strong>").Value.Substring(6);
+            string href = Regex.Match(data, "href=\"[^\"]*\" target=\"_top\" style=\"color\\:#333333;\" onclick=\"urchinTracker \\('/download'\\);\"><strong>Download file</strong>").Value;
+            if(href == "") return new String[]{"broken", ""};
+            href = href.Substring(6);
             return new String[]{href.Remove(href.IndexOf("\"")), ""};
             
         }

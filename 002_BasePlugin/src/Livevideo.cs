@@ -34,6 +34,7 @@ namespace BasePlugin
       		    data += Encoding.ASCII.GetString(buffer, 0, bytesReceived);
 
             string flashVars = Regex.Match(data, "GetFlashPlayer\\('[^']*").Value;
+            if(flashVars == "") return new String[]{"broken", ""};
             string fileName = Regex.Match(data, "<title>[^<]*").Value;
             fileName = fileName.Remove(fileName.LastIndexOf(" -")).Substring(8) + ".flv";
     		flashVars = flashVars.Substring(flashVars.IndexOf("=")+1); // GetFlashPlayer('
