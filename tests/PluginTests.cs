@@ -78,6 +78,7 @@ public class PluginTests
             Assert.True(yt.isValid(s.Url + "/watch?v=1"));
             Assert.False(yt.isValid(s.Url + "/gone"));
             Assert.Equal("", yt.catchLink(s.Url + "/none", "")[0]); // a page that offers no video
+            Assert.All(s.Requests, r => Assert.Contains("\r\nConnection: Close\r\n", r.Head));
             Assert.Null(yt.resume(100, s.Url + "/gone", ""));
             Resumes(yt, s, s.Url + "/watch?v=1");
         }
@@ -96,6 +97,7 @@ public class PluginTests
             Assert.True(ss.isValid(sp.Url + "/file/abc"));
             Assert.False(ss.isValid(sp.Url + "/file/gone"));
             Assert.Equal("https://127.0.0.1/f/song.mp3", ss.catchLink(sp.Url + "/file/tls", "")[0]);
+            Assert.All(sp.Requests, r => Assert.Contains("\r\nConnection: Close\r\n", r.Head));
             Assert.Null(ss.resume(100, sp.Url + "/file/gone", ""));
             Resumes(ss, sp, sp.Url + "/file/abc");
         }
