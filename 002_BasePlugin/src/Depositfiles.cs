@@ -25,6 +25,7 @@ namespace BasePlugin {
 			while((retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.Contains("Such file does not exist or it has been removed for infringement of copyrights."))
 				return new string[] { "broken", "" };
 			for(retn = 0; retn < 60; retn++) {
@@ -43,6 +44,7 @@ namespace BasePlugin {
 				!temp.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			return new string[] { link.Match(temp).Groups[1].Value, "" };
 		}
 
@@ -70,6 +72,7 @@ namespace BasePlugin {
 				!temp.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			return !temp.Contains("Such file does not exist or it has been removed for infringement of copyrights.");
 		}
 

@@ -37,6 +37,7 @@ namespace BasePlugin
             while ((r = conn.Receive(buff, buff.Length, SocketFlags.None)) > 0 &&
                 !res.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>"))
                     res += Encoding.ASCII.GetString(buff, 0, r);
+            conn.Close();
 
             if (res.Contains("<strong>Sorry, this file is no longer available."))
                 return new string[] { "broken", "" };
@@ -55,6 +56,7 @@ namespace BasePlugin
             while ((r = conn.Receive(buff, buff.Length, SocketFlags.None)) > 0 &&
                 !res.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>"))
                     res += Encoding.ASCII.GetString(buff, 0, r);
+            conn.Close();
 
             res = Regex.Match(res, "\\+\"([^\"]*v=101)\"").Groups[1].Value;
 
@@ -67,6 +69,7 @@ namespace BasePlugin
             while ((r = conn.Receive(buff, buff.Length, SocketFlags.None)) > 0
                 && !res.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>"))
                 res += Encoding.ASCII.GetString(buff, 0, r);
+            conn.Close();
 
             res = Regex.Match(res, "var.*\\(\\);", RegexOptions.Singleline).Value;
 
@@ -86,6 +89,7 @@ namespace BasePlugin
             while ((r = conn.Receive(buff, buff.Length, SocketFlags.None)) > 0 &&
                 !res.Contains("<input class=\"download\" value=\"Download the file\" type=\"submit\"/>"))
                 res += Encoding.ASCII.GetString(buff, 0, r);
+            conn.Close();
 
             if (res.Contains("<strong>Sorry, this file is no longer available."))
                 return false;

@@ -32,6 +32,7 @@ namespace BasePlugin
     		
     		while ((bytesReceived = s.Receive(buffer, buffer.Length, SocketFlags.None)) > 0 && !data.Contains("Download file</strong></a>"))
                     data += Encoding.ASCII.GetString(buffer, 0, bytesReceived);
+    		s.Close();
 
             string href = Regex.Match(data, "href=\"[^\"]*\" target=\"_top\" style=\"color\\:#333333;\" onclick=\"urchinTracker \\('/download'\\);\"><strong>Download file</strong>").Value;
             if(href == "") return new String[]{"broken", ""};

@@ -32,6 +32,7 @@ namespace BasePlugin {
 			while(!temp.Contains("<div class=\"wait_circle") && (retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			temp = linker.Match(temp).Groups[1].Value;
 			if(temp == "") return new string[] { "broken", "" };
 			return new string[] { temp, "", "20", temp.Remove(temp.IndexOf("?")).Substring(temp.LastIndexOf("/") + 1) };
@@ -49,6 +50,7 @@ namespace BasePlugin {
 			while(!temp.Contains("</body>") && (retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.UTF8.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			return !temp.Contains("Il link al file che hai richiesto non è valido.");
 		}
 

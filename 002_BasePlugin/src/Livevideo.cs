@@ -32,6 +32,7 @@ namespace BasePlugin
     		
     		while ((bytesReceived = s.Receive(buffer, buffer.Length, SocketFlags.None)) > 0 && !data.Contains("<img src=/images/spacer.gif width=1 height=10 />"))
       		    data += Encoding.ASCII.GetString(buffer, 0, bytesReceived);
+    		s.Close();
 
             string flashVars = Regex.Match(data, "GetFlashPlayer\\('[^']*").Value;
             if(flashVars == "") return new String[]{"broken", ""};
@@ -54,6 +55,7 @@ namespace BasePlugin
     		buffer = new byte[s.ReceiveBufferSize];
     		while (!data.Contains(".flv") && ((bytesReceived = s.Receive(buffer, buffer.Length, SocketFlags.None)) > 0))
       		    data += Encoding.ASCII.GetString(buffer, 0, bytesReceived);
+    		s.Close();
       		    
             flashVars = data.Remove(data.IndexOf(".flv")+4);
             

@@ -21,6 +21,7 @@ namespace BasePlugin {
 				!temp.Contains("<img src=/images/spacer.gif width=1 height=10 />")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.Contains("Sorry, the file you requested is not available.</span>"))
 				return new string[] { "broken", "" };
 			return new string[] { Utilities.getRedirect(Regex.Match(temp, "<a id=\"downlink\" class=\"mango\" href=\"([^\"]*)").Groups[1].Value, false), "" };
@@ -50,6 +51,7 @@ namespace BasePlugin {
 				!temp.Contains("<img src=/images/spacer.gif width=1 height=10 />")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.Contains("Sorry, the file you requested is not available.</span>"))
 				return false;
 			return true;

@@ -20,6 +20,7 @@ namespace BasePlugin {
 				!temp.Contains("<a href=\"/node/")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.Contains("<p>Sorry, unable to find that page. You might find the"))
 				return new string[] { "broken", "" };
 			temp = Regex.Match(temp, "href=\"/user/login\\?destination=node/([0-9]+)").Groups[1].Value;
@@ -39,6 +40,7 @@ namespace BasePlugin {
 				!temp.Contains("<a href=\"/node/")) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.Contains("<p>Sorry, unable to find that page. You might find the"))
 				return false;
 			return true;

@@ -20,6 +20,7 @@ namespace BasePlugin {
 			while(!temp.Contains("\r\n\r\n") && (retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(!temp.ToLower().Contains("\r\nlocation:")) return oldUrl;
 			temp = Regex.Match(temp, @"\r\nlocation: ([^\r]*)\r\n", RegexOptions.IgnoreCase).Groups[1].Value;
 			if(!temp.StartsWith("http://") && !temp.StartsWith("https://")) {

@@ -85,6 +85,7 @@ namespace BasePlugin {
 			while(!temp.Contains("yt.flash.update(swfConfig, false);") && (retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.StartsWith("HTTP/1.1 303")) return new string[] { "broken", "" };
 			string data = linksReg.Match(temp).Groups[1].Value;
 			Dictionary<string, string> links = new Dictionary<string, string>();
@@ -185,6 +186,7 @@ namespace BasePlugin {
 			while(!temp.Contains("\r\n") && (retn = soc.Receive(buffer, buffer.Length, SocketFlags.None)) > 0) {
 				temp += Encoding.ASCII.GetString(buffer, 0, retn);
 			}
+			soc.Close();
 			if(temp.StartsWith("HTTP/1.1 303")) return false;
 			return true;
 		}
