@@ -30,7 +30,7 @@ namespace BasePlugin {
 		}
 
 		public static object javaEvalutate(string js) {
-			if(js.Trim() == "") return new ArgumentException("Deve esserci qualcosa da compilare!!");
+			if(js.Trim() == "") throw new ArgumentException("Deve esserci qualcosa da compilare!!");
 			return Eval.JScriptEvaluate(js, VsaEngine.CreateEngine());
 		}
 	}
