@@ -24,6 +24,7 @@ namespace TelneZo
             int rep;
             while (!Rep.Contains("function gospunk()") && (rep = socket.Receive(buffer, buffer.Length, 0)) > 0)
                 Rep += Encoding.ASCII.GetString(buffer, 0, rep);
+            socket.Close();
             State = "Gathering informations";
 
             string Name = Regex.Match(Rep, @"Download file</h2><br/>[^<]*<h2>([^<]*)</h2>").Groups[1].Value;
@@ -46,6 +47,7 @@ namespace TelneZo
             buffer = new byte[1];
             while (!Rep.Contains(STRING_TWO_CRLF) && (rep = socket.Receive(buffer, buffer.Length, 0)) > 0)
                 Rep += Encoding.ASCII.GetString(buffer, 0, rep);
+            socket.Close();
             if (cacheRegExp.IsMatch(Rep))
                 Cache = cacheRegExp.Match(Rep).Groups[1].Value;
             if (timeRegExp.IsMatch(Rep))
@@ -67,6 +69,7 @@ namespace TelneZo
             buffer = new byte[1];
             while ((rep = socket.Receive(buffer, buffer.Length, 0)) > 0)
                 Rep += Encoding.ASCII.GetString(buffer, 0, rep);
+            socket.Close();
             State = null;
 
             if (cacheRegExp.IsMatch(Rep))
@@ -92,6 +95,7 @@ namespace TelneZo
             int rep;
             while (!Rep.Contains("</body>") && (rep = socket.Receive(buffer, buffer.Length, 0)) > 0)
                 Rep += Encoding.ASCII.GetString(buffer, 0, rep);
+            socket.Close();
 
             return Rep.Contains("<button type=\"button\" onclick=\"if(typeof(gospunk) == 'function') gospunk();$('!downloadform').submit();\"");
         }
@@ -100,7 +104,7 @@ namespace TelneZo
         public Socket resume(long downloaded, string url, string tempDir) { return null; }
 
         #region IconType Membres
-        public Image icon { get { return Properties.Resources.favicon.ToBitmap(); } }
+        public Image icon { get { using (Icon favicon = Properties.Resources.favicon) return favicon.ToBitmap(); } }
         #endregion
 
         #region AsyncStateReporter Membres
