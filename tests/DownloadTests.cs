@@ -40,15 +40,15 @@ public class DownloadTests
         return f;
     }
 
-    /// <summary>Like LocalServer.File, but sent in 8 KB pieces 50 ms apart (about 2 s for content).</summary>
-    static TcpListener SlowServer(byte[] body)
+    /// <summary>Like LocalServer.File (or with no Content-Length), but sent in 8 KB pieces 50 ms apart (about 2 s for content).</summary>
+    static TcpListener SlowServer(byte[] body, bool length = true)
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();
         new Thread(() => { try { while (true) using (var c = l.AcceptTcpClient()) try {
             var s = c.GetStream(); var head = "";
             while (!head.EndsWith("\r\n\r\n")) { int b = s.ReadByte(); if (b < 0) throw new IOException(); head += (char)b; }
-            var r = LocalServer.File(new LocalServer.Request { Head = head }, body);
+            var r = length ? LocalServer.File(new LocalServer.Request { Head = head }, body) : Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n\r\n").Concat(body).ToArray();
             for (int i = 0; i < r.Length; i += 8192) { s.Write(r, i, Math.Min(8192, r.Length - i)); Thread.Sleep(50); }
         } catch (IOException) { } } catch { } }) { IsBackground = true }.Start();
         return l;
@@ -104,18 +104,47 @@ public class DownloadTests
     [Fact]
     public void RestoredHalfDoneDownloadResumesThroughRange()
     {
+        // A server that ignores the range sends the whole file again, which replaces the half.
+        foreach (bool ranged in new[] { true, false })
+        {
+            Ui.FreshFolders();
+            File.WriteAllBytes(Settings.Default.tempDir + "half.mdtmp", content.Take(120000).ToArray());
+            using (var server = new LocalServer(r => LocalServer.File(ranged ? r : new LocalServer.Request { Head = "\r\n" }, content)))
+            using (var owner = Owner())
+            {
+                // As ListBox restores an unfinished download after a restart.
+                var d = new Download(server.Url + "/files/data.bin", owner) { Name = "data.bin", TempName = "half.mdtmp", State = Download.Stato.Paused };
+                d.resumeDownload();
+                Assert.True(Ui.Pump(() => d.State == Download.Stato.Complete, 8000));
+                Assert.Equal("bytes=120000-", server.Requests.Single().Header("Range"));
+                Assert.Equal(content, File.ReadAllBytes(Settings.Default.downDir + "data.bin"));
+                Assert.Empty(Directory.GetFiles(Settings.Default.tempDir));
+            }
+        }
+    }
+
+    [Fact]
+    public void BodyWithoutLengthIsReadToItsEndAndALengthPastTwoGigabytesIsKept()
+    {
         Ui.FreshFolders();
-        File.WriteAllBytes(Settings.Default.tempDir + "half.mdtmp", content.Take(120000).ToArray());
-        using (var server = new LocalServer(r => LocalServer.File(r, content)))
+        var server = SlowServer(content, false);
         using (var owner = Owner())
         {
-            // As ListBox restores an unfinished download after a restart.
-            var d = new Download(server.Url + "/files/data.bin", owner) { Name = "data.bin", TempName = "half.mdtmp", State = Download.Stato.Paused };
-            d.resumeDownload();
-            Assert.True(Ui.Pump(() => d.State == Download.Stato.Complete, 8000));
-            Assert.Equal("bytes=120000-", server.Requests.Single().Header("Range"));
+            var d = new Download(Url(server), owner);
+            d.startDownloadAsync();
+            Assert.True(Ui.Pump(() => d.State == Download.Stato.Complete));
             Assert.Equal(content, File.ReadAllBytes(Settings.Default.downDir + "data.bin"));
-            Assert.Empty(Directory.GetFiles(Settings.Default.tempDir));
+        }
+        server.Stop();
+        Settings.Default.retryDownload = false;
+        using (var big = new LocalServer(r => Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 3000000000\r\n\r\nabc")))
+        using (var owner = Owner())
+        {
+            var d = new Download(big.Url + "/files/big.bin", owner);
+            d.startDownloadAsync();
+            Assert.True(Ui.Pump(() => d.DownloadLength == 3000000000L, 5000));
+            Assert.True(Ui.Pump(() => d.State == Download.Stato.Stopped, 5000)); // the body breaks off
+            Ui.Pump(() => false, 500);
         }
     }
 

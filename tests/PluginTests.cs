@@ -27,10 +27,10 @@ public class PluginTests
 
     /// <summary>Youtube's host: /watch offers each quality, /gone is a 303, videoplayback redirects to
     /// /v/..., the video.</summary>
-    static LocalServer Youtube()
+    static LocalServer Youtube(string title = "Clip &amp; Co")
     {
         LocalServer s = null;
-        return s = new LocalServer(r => r.Path.StartsWith("/watch") ? LocalServer.Page("<title>YouTube - Clip &amp; Co</title><script>var swfConfig = {\"fmt_url_map\": \""
+        return s = new LocalServer(r => r.Path.StartsWith("/watch") ? LocalServer.Page("<title>YouTube - " + title + "</title><script>var swfConfig = {\"fmt_url_map\": \""
                 + string.Join(",", new[] { "37", "22", "35", "18", "5" }.Select(i => i + "|" + s.Url.Replace("/", "\\/") + "\\/videoplayback?itag=" + i + "\\u0026id=7"))
                 + "\", \"fmt_list\": \"37\\/1920x1080\\/9\\/0\\/115,22\\/1280x720\\/9\\/0\\/115,35\\/854x480\\/9\\/0\\/115,18\\/640x360\\/9\\/0\\/115,5\\/320x240\\/7\\/0\\/0\"};\nyt.flash.update(swfConfig, false);</script>")
             : r.Path == "/gone" ? LocalServer.Page("", "303 See Other", "Location: /\r\n")
@@ -162,6 +162,19 @@ public class PluginTests
                 gone.startDownload();
                 Assert.Equal(Download.Stato.Broken, gone.State);
                 Assert.Equal(0, gone.Error);
+                // A half-done download that the plugin can't resume asks its own address for the rest.
+                File.WriteAllBytes(Settings.Default.tempDir + "half.mdtmp", new byte[10]);
+                var half = new Download(s.Url + "/gone", owner) { TempName = "half.mdtmp", State = Download.Stato.Paused };
+                half.resumeDownload();
+                Assert.True(Ui.Pump(() => half.State == Download.Stato.Stopped && s.Requests.Any(r => r.Path == "/gone" && r.Header("Range") == "bytes=10-"), 5000));
+                // The name the page gives stays in the download folder.
+                using (var named = Youtube("../Clip"))
+                {
+                    var d2 = new Download(named.Url + "/watch?v=1", owner);
+                    d2.startDownloadAsync();
+                    Assert.True(Ui.Pump(() => d2.State == Download.Stato.Complete));
+                    Assert.Equal(content, File.ReadAllBytes(Settings.Default.downDir + ".._Clip.flv"));
+                }
             }
             finally { Program.downloadCatchers.Remove("127.0.0.1"); }
 

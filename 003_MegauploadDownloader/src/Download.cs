@@ -255,10 +255,10 @@ namespace Megaupload_Downloader{
 			this.error=0;
 			name="";
 			this.speed=0;
-			tempName="";
-			if(this.sock!=null) this.sock.Disconnect(false);
+			if(this.sock!=null) this.sock.Close();
 			this.sock=null;
 			if(File.Exists(Properties.Settings.Default.tempDir+this.TempName)) File.Delete(Properties.Settings.Default.tempDir+this.TempName);
+			tempName="";
 			this.owner=null;
 		}
 		public void startDownload(){
@@ -361,7 +361,7 @@ namespace Megaupload_Downloader{
 							valid=true;
 						}
 					}else{
-						nFile=(Func.urlUnescape(toGet[3]));
+						nFile=Func.GetValidFilename(Func.urlUnescape(toGet[3]));
 						valid=true;
 					}
 				}
@@ -391,7 +391,7 @@ namespace Megaupload_Downloader{
 					length=Headers.Substring(Headers.IndexOf("Content-Length:"));
 					length=length.Remove(length.IndexOf("\n")).Substring("Content-Length:".Length);
 				}else length="0";
-				this.DownloadLength=int.Parse(length);
+				this.DownloadLength=long.Parse(length);
 				this.download=new Thread(new ThreadStart(this.manageDownload));
 				this.download.Start();
 			}catch(Exception ex){
@@ -431,6 +431,7 @@ namespace Megaupload_Downloader{
 				file.Seek(file.Length,SeekOrigin.Begin);
 				try{
 					this.sock=((DwnPlugin)this.plugin).resume(file.Length,this.BaseUrl,(Path.IsPathRooted(Properties.Settings.Default.utilityDir)?Properties.Settings.Default.utilityDir:Program.appPath+Properties.Settings.Default.utilityDir));
+					if(this.sock==null) throw new NoServerAnswerException();
 				}catch(Exception){
 					this.sock=Func.initSock(baseUrl);
 					this.sock.Send(Encoding.ASCII.GetBytes("GET "+this.baseUrl.PathAndQuery+" HTTP/1.1\r\nHost:"+this.baseUrl.Host+"\r\nUser-Agent: -\r\nConnection: Close\r\nRange: bytes="+file.Length.ToString()+"-\r\n\r\n"));
@@ -459,10 +460,11 @@ namespace Megaupload_Downloader{
 					length=Headers.Substring(Headers.IndexOf("Content-Length:"));
 					length=length.Remove(length.IndexOf("\n")).Substring("Content-Length:".Length);
 				}else length="0";
-				this.DownloadLength=int.Parse(length)+(length=="0"?0:file.Length);
+				if(!Headers.ToLower().Contains("206 partial content") && !Headers.ToLower().Contains("\r\ncontent-range:")) file.SetLength(0);
+				this.DownloadLength=long.Parse(length)+(length=="0"?0:file.Length);
+				file.Close();
 				this.download=new Thread(new ThreadStart(this.manageDownload));
 				this.download.Start();
-				file.Close();
 			}catch(Exception ex){
 				this.Error++;
 				if(file!=null) file.Close();
@@ -504,12 +506,12 @@ namespace Megaupload_Downloader{
 				if(this.tempName==""){
 					int tickC=System.Environment.TickCount.GetHashCode();
 					string nameHash=this.Name.GetHashCode().ToString("x");
-					if(File.Exists(Properties.Settings.Default.tempDir+nameHash+".mdtmp")){
+					if(File.Exists(Properties.Settings.Default.tempDir+nameHash+tickC.ToString("x")+".mdtmp")){
 						while(File.Exists(Properties.Settings.Default.tempDir+nameHash+tickC.ToString("x")+".mdtmp")){
 							tickC=System.Environment.TickCount.GetHashCode();
 						}
 					}
-					this.TempName=nameHash+tickC.ToString()+".mdtmp";
+					this.TempName=nameHash+tickC.ToString("x")+".mdtmp";
 				}
 				file=File.OpenWrite(Properties.Settings.Default.tempDir+this.tempName);
 				file.Seek(file.Length,SeekOrigin.Begin);
@@ -524,7 +526,7 @@ namespace Megaupload_Downloader{
 					this.speed=len*(1000f/(System.Environment.TickCount-this.started));
 					if(file.Length>=this.downloadLength && this.downloadLength!=0){
 						break;
-					}else if(this.downloadLength==0 && sock.Available==0){
+					}else if(this.downloadLength==0 && sock.Poll(sock.ReceiveTimeout*1000,SelectMode.SelectRead) && sock.Available==0){
 						break;
 					}
 					while(this.state==Stato.Paused){
@@ -533,11 +535,12 @@ namespace Megaupload_Downloader{
 				}
 				if(file.Length<this.downloadLength) throw new NoServerAnswerException();
 				file.Dispose();
+				this.sock.Close();
 				string checkName=(String)name.Clone();
 				if(File.Exists(Properties.Settings.Default.downDir+checkName)){
-					int num;
-					for(num=0;File.Exists(Properties.Settings.Default.downDir+checkName.Insert(checkName.LastIndexOf("."),"("+num.ToString()+")"));num++);
-					this.Name=checkName.Insert(checkName.LastIndexOf("."),"("+num.ToString()+")");
+					int num,dot=checkName.LastIndexOf(".")<0?checkName.Length:checkName.LastIndexOf(".");
+					for(num=0;File.Exists(Properties.Settings.Default.downDir+checkName.Insert(dot,"("+num.ToString()+")"));num++);
+					this.Name=checkName.Insert(dot,"("+num.ToString()+")");
 					num=0;
 				}
 				File.Move(Properties.Settings.Default.tempDir+this.tempName,Properties.Settings.Default.downDir+this.Name);
@@ -598,11 +601,12 @@ namespace Megaupload_Downloader{
 		private void initSocket(System.Uri url){
 			try{
 				IPHostEntry ips=Dns.GetHostEntry(url.Host);
+				if(this.sock!=null) this.sock.Close();
 				this.sock=null;
 				foreach(IPAddress ip in ips.AddressList){
 					IPEndPoint hostep=new IPEndPoint(ip,url.Port);
 					Socket testSock=new Socket(hostep.AddressFamily,SocketType.Stream,ProtocolType.Tcp);
-					testSock.Connect(hostep);
+					try{ testSock.Connect(hostep); }catch(SocketException){ testSock.Close(); continue; }
 					if(testSock.Connected == true){
 						this.sock=testSock;
 						break;

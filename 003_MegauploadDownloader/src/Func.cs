@@ -136,14 +136,15 @@ namespace Megaupload_Downloader
 			{
 				IPEndPoint ipe = new IPEndPoint(address, __url.Port);
 				Socket tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-				tempSocket.Connect(ipe);
+				try { tempSocket.Connect(ipe); }
+				catch (SocketException) { tempSocket.Close(); continue; }
 				if (tempSocket.Connected)
 				{
 					_s = tempSocket;
 					break;
 				} 
 			}
-			if(!_s.Connected)
+			if(_s == null || !_s.Connected)
 				throw new Exception("Could not connect to the server");
 			// The timeout is 10000 ms, i.e. 10 seconds.
 			_s.ReceiveTimeout = 10000;
