@@ -190,13 +190,20 @@ public class MainWindowTests : IDisposable
         Open();
         Program.mainFormHandle = form.Handle;
         string version = "9.0.0.0";
-        using (var server = new LocalServer(r => LocalServer.Page(version + "\nhttp://127.0.0.1/new.exe")))
+        LocalServer server = null;
+        // The new file's address answers with half a header.
+        using (server = new LocalServer(r => r.Path == "/new.exe" ? System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n") : LocalServer.Page(version + "\n" + server.Url + "/new.exe")))
         {
             Settings.Default.updateUrl = server.Url + "/version.txt";
             var check = Get<ToolStripMenuItem>(form, "controllaAggiornamentiToolStripMenuItem");
             Answer("No", () => { check.PerformClick(); Ui.Pump(() => check.Enabled); });
             version = "1.0.0.0";
             Answer("OK", () => { check.PerformClick(); Ui.Pump(() => check.Enabled); });
+            // A fetch that fails is told, and the updater closes; the window stays.
+            version = "9.0.0.0";
+            Answer("Yes", () => Answer("OK", () => { check.PerformClick(); Ui.Pump(() => check.Enabled); }));
+            Assert.Empty(Application.OpenForms.OfType<Updater>());
+            Assert.False(form.IsDisposed);
         }
     }
 
@@ -296,6 +303,8 @@ public class MainWindowTests : IDisposable
         using (var server = new LocalServer(r => r.Path.EndsWith("version.txt") ? LocalServer.Page("9.9.0.0\n" + newFile) : LocalServer.File(r, update)))
         {
             newFile = server.Url + "/new.exe";
+            // The header's last line break comes in a second piece.
+            server.SplitAt = System.Text.Encoding.ASCII.GetString(LocalServer.File(new LocalServer.Request { Head = "\r\n" }, update)).IndexOf("\r\n\r\n") + 3;
             Settings.Default.updateUrl = server.Url + "/version.txt";
             Answer("Yes", () => { Get<ToolStripMenuItem>(form, "controllaAggiornamentiToolStripMenuItem").PerformClick(); Ui.Pump(() => form.IsDisposed); });
         }

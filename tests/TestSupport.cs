@@ -28,6 +28,8 @@ public class LocalServer : IDisposable
     readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
     readonly Func<Request, byte[]> handler;
     public readonly List<Request> Requests = new List<Request>();
+    /// <summary>When set, each response goes in two writes 200 ms apart, the first of this many bytes.</summary>
+    public int SplitAt;
     public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
     public string Url => "http://127.0.0.1:" + Port;
 
@@ -56,7 +58,9 @@ public class LocalServer : IDisposable
                 r.Body = Encoding.ASCII.GetString(body);
                 lock (Requests) Requests.Add(r);
                 var response = handler(r);
-                s.Write(response, 0, response.Length);
+                int split = SplitAt > 0 ? Math.Min(SplitAt, response.Length) : response.Length;
+                s.Write(response, 0, split);
+                if (split < response.Length) { Thread.Sleep(200); s.Write(response, split, response.Length - split); }
             }
         }
         catch { }

@@ -533,6 +533,8 @@ namespace Megaupload_Downloader
         	updt.BeginInvoke(true,new AsyncCallback(delegate(IAsyncResult ar) {
 				Invoke(new genericHandler(delegate() {
 					thi.Enabled = true;
+					try { updt.EndInvoke(ar); }
+					catch (Exception ex) { Func.Alert(ex.Message); }
 					if (updateClosing)
 						Close();
 				}));

@@ -28,13 +28,16 @@ namespace Megaupload_Downloader
 
 		internal static void ShowDialog(string p) {
 			Updater up = new Updater();
-			up.asyncUpdate(new string[] { p,Program.appPath +"updater.exe"});
+			up.Load += delegate { up.asyncUpdate(new string[] { p,Program.appPath +"updater.exe"}); };
 			up.ShowDialog();
 
 		}
 		void asyncUpdate(string[] p) {
 			del = new argumentedHandler(syncUpdate);
-			asRes = del.BeginInvoke(p, null, null);
+			asRes = del.BeginInvoke(p, delegate(IAsyncResult ar) {
+				try { del.EndInvoke(ar); }
+				catch (Exception ex) { Invoke(new genericHandler(delegate() { Func.Alert(ex.Message); Close(); })); }
+			}, null);
 		}
 
 		void syncUpdate(object p2) {
@@ -49,9 +52,12 @@ namespace Megaupload_Downloader
 			int r = 0;
 			while (!header.Contains("\r\n\r\n") && (r = srvSck.Receive(data, data.Length, SocketFlags.None)) > 0)
 				header += Encoding.ASCII.GetString(data, 0, r);
+			if (!header.Contains("\r\n\r\n"))
+				throw new Exception("Invalid server response");
+			// The body starts in the last piece read, after the header's end.
+			int iPos = r - (header.Length - header.IndexOf("\r\n\r\n") - 4);
 			header = header.Remove(header.IndexOf("\r\n\r\n"));
 			FileStream fw = File.Create(p[1]);
-			int iPos = Encoding.ASCII.GetString(data, 0, r).IndexOf("\r\n\r\n") + 4;
 			fw.Write(data, iPos, r - iPos);
 			int length;
 			if (!int.TryParse(Regex.Match(header, @"\r\ncontent-length: ([0-9]*)", RegexOptions.IgnoreCase).Groups[1].Value, out length))
@@ -71,13 +77,14 @@ namespace Megaupload_Downloader
 							 + " /s - " + (length > 0 ? (fw.Length * 100) / length : 0).ToString() + "%[" + Func.getByteFormat(fw.Length) + "/" + Func.getByteFormat(length) + "]";
 					};
 				Invoke(gh);
-				if (fw.Length >= length && length != 0 || (length == 0 && srvSck.Available == 0))
+				if (fw.Length >= length && length != 0 || (length == 0 && srvSck.Poll(srvSck.ReceiveTimeout * 1000, SelectMode.SelectRead) && srvSck.Available == 0))
 					break;
 
 			}
 			MegauploadDownloader m = (MegauploadDownloader)Control.FromHandle(Program.mainFormHandle);
 			m.updateClosing = true;
 			fw.Close();
+			srvSck.Close();
 			Process.Start(Program.appPath + "updater.exe");
 			Invoke(new genericHandler(Close));
 		}
