@@ -117,7 +117,11 @@ public class MainWindowTests : IDisposable
         var bar = form.Controls.OfType<Megaupload_Downloader.Controls.AddDownloadBar>().Single();
         All(bar).OfType<TextBox>().Single().Text = "http://a.example/7 http://a.example/1";
         All(bar).OfType<Button>().Single().PerformClick();
-        Assert.Equal(Enumerable.Range(1, 7).Select(i => "http://a.example/" + i), Links());
+        // HTML that this program copied: its offsets count the bytes of the UTF-8 text.
+        var html = "<b>città</b> http://a.example/8 <i>più</i>";
+        Clipboard.SetData("HTML Format", string.Format("Version:0.9\r\nStartHTML:{0:D10}\r\nEndHTML:{1:D10}\r\n", 55, 55 + System.Text.Encoding.UTF8.GetByteCount(html)) + html);
+        Call(form, "this_OnKeyDown", form, new KeyEventArgs(Keys.Control | Keys.V));
+        Assert.Equal(Enumerable.Range(1, 8).Select(i => "http://a.example/" + i), Links());
     }
 
     [Fact]

@@ -183,14 +183,13 @@ namespace Megaupload_Downloader
 			{
 				clipboard = (string)Clipboard.GetData("HTML Format").ToString();
 			
-				// The HTML clipboard header gives StartHTML and EndHTML offsets, used here as
-				// string indices; with StartHTML:105 and EndHTML:300, 195 characters from index
-				// 105 are kept. If either field is missing, int.Parse gets an empty group and
-				// throws.
+				// The HTML clipboard header gives StartHTML and EndHTML offsets in the bytes of the
+				// UTF-8 text; with StartHTML:105 and EndHTML:300, 195 bytes from byte 105 are kept.
+				// If either field is missing, int.Parse gets an empty group and throws.
 				Match m = Regex.Match(clipboard, "StartHTML\\:([0-9]*)(.)*EndHTML\\:([0-9]*)", RegexOptions.IgnoreCase|RegexOptions.Singleline);
 				int start = int.Parse(m.Groups[1].Value);
 				int end = int.Parse(m.Groups[3].Value);
-				clipboard = clipboard.Substring(start, end - start);
+				clipboard = System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF8.GetBytes(clipboard), start, end - start);
 			}
 			else if(Clipboard.ContainsText())
 				clipboard = Clipboard.GetText();
@@ -369,7 +368,7 @@ namespace Megaupload_Downloader
 				Match m = Regex.Match(clipboard, "StartHTML\\:([0-9]*)(.)*EndHTML\\:([0-9]*)", RegexOptions.IgnoreCase|RegexOptions.Singleline);
 				int start = int.Parse(m.Groups[1].Value);
 				int end = int.Parse(m.Groups[3].Value);
-				clipboard = clipboard.Substring(start, end - start);
+				clipboard = System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF8.GetBytes(clipboard), start, end - start);
 			}
 			else if(Clipboard.ContainsText())
 				clipboard = Clipboard.GetText();

@@ -1340,7 +1340,7 @@ namespace Megaupload_Downloader.Controls
                 text = Clipboard.GetData(DataFormats.Html).ToString();
                 Match m = Regex.Match(text, "StartHTML\\:([0-9]*)(.)*EndHTML\\:([0-9]*)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 int hpos = int.Parse(m.Groups[1].Value), eh = int.Parse(m.Groups[3].Value);
-                text = text.Substring(hpos, eh - hpos);
+                text = System.Text.Encoding.UTF8.GetString(System.Text.Encoding.UTF8.GetBytes(text), hpos, eh - hpos);
             }
             else if (Clipboard.ContainsText())
                 text = Clipboard.GetText();
