@@ -224,6 +224,8 @@ namespace Megaupload_Downloader
 			{
 				Match m = Regex.Match(s, s.Contains(".") ? @"^(.*)(\.[^\.]*)$" : @"^(.*)([^\.]*)$");
 				int charLimit = (int)Math.Ceiling(w - g.MeasureString(".. " + m.Groups[2].Value, font).Width);
+				if (charLimit < 0)
+					charLimit = 0;
 				// This first guess assumes characters of equal width, e.g. 40 characters spanning
 				// 200 px with 100 px free gives 20. The loop below then trims until the text fits.
 				int count = (int)Math.Ceiling(charLimit * m.Groups[1].Length / g.MeasureString(m.Groups[1].Value, font).Width);

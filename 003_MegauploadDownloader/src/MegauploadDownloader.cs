@@ -104,7 +104,7 @@ namespace Megaupload_Downloader
 			
 			// Repaints only the info bar right away through CreateGraphics, without invalidating
 			// the whole form.
-			listControl.OnInfoUpdate+=new genericHandler(delegate() {PaintInfoBar(this.CreateGraphics());});
+			listControl.OnInfoUpdate+=new genericHandler(delegate() {using(Graphics g=this.CreateGraphics()) PaintInfoBar(g);});
 			
 			pasteIt.Click+=pasteCommand;
 			
@@ -219,15 +219,14 @@ namespace Megaupload_Downloader
 			// ~count: added links count
 			count = listControl.DownloadCount - count;
 			
-			// Returning here when nothing was added also keeps the Remove below from running on an
-			// empty string.
+			// Nothing was added: no balloon.
 			if (count == 0)
 				return;
 			
 			if(tooLarge)
 				out_added_links += "\n[...]";
 			else
-				out_added_links = out_added_links.Remove(out_added_links.Length-1);
+				out_added_links = out_added_links.TrimEnd('\n');
 			
 			// showing baloon advice
 			if(TrayIcon.Visible && Megaupload_Downloader.Properties.Settings.Default.showMessages)
@@ -280,6 +279,8 @@ namespace Megaupload_Downloader
 			// The bar is drawn off-screen first and then copied over the bottom 17 pixels of the
 			// window in one step.
 			g.DrawImage(bm,1,Height-17,bm.Width,bm.Height);
+			gr.Dispose();
+			bm.Dispose();
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace Megaupload_Downloader.Controls
                 if (value != this.hoverResize)
                 {
                     this.hoverResize = !this.hoverResize;
-                    this.PaintScrollerSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintScrollerSection(screen);
                 }
             }
         }
@@ -77,7 +77,7 @@ namespace Megaupload_Downloader.Controls
                 if (this.mvIx != value)
                 {
                     this.mvIx = value;
-                    this.PaintLinkSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Megaupload_Downloader.Controls
                 if (this.fdtd != value)
                 {
                     this.fdtd = value;
-                    this.PaintLinkSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
                 }
                 return;
             }
@@ -182,7 +182,7 @@ namespace Megaupload_Downloader.Controls
             {
                 // Painting is skipped while minimised, but OnInfoUpdate still fires.
                 if (this.ParentForm.WindowState != FormWindowState.Minimized)
-                    this.PaintInfoSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintInfoSection(screen);
                 this.OnInfoUpdate();
             };
             this.Load += new EventHandler((c, d) =>
@@ -265,7 +265,7 @@ namespace Megaupload_Downloader.Controls
                     if (this.downloads.Count > 0)
                         this.downloads[pl].selected = true;
                 }
-                PaintLinkSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) PaintLinkSection(screen);
             }
             else if (e.KeyCode == Keys.Down)
             {
@@ -278,16 +278,16 @@ namespace Megaupload_Downloader.Controls
                     this.moveDownSelected();
                 else
                 {
-                    for (int i = 0; i < this.downloads.Count - 1; ++i)
+                    for (int i = 0; i < this.downloads.Count; ++i)
                     {
                         if (this.downloads[i].selected)
-                            pl = i + 1;
+                            pl = Math.Min(i + 1, this.downloads.Count - 1);
                         this.downloads[i].selected = false;
                     }
                     if (pl >= 0)
                         this.downloads[pl].selected = true;
                 }
-                PaintLinkSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) PaintLinkSection(screen);
             }
             // Modifier state kept for the mouse: Ctrl toggles rows, Shift selects ranges.
             ctrl = e.Control;
@@ -327,14 +327,14 @@ namespace Megaupload_Downloader.Controls
             if (this.hoverResize && !this.isInfoHidden && new Rectangle(this.scrollerSection.X + 6 + Resources.aodx.Width, (this.Height - Resources.poac.Height) / 2, Resources.poac.Width, Resources.poac.Height).Contains(e.Location))
             {
                 this.hoverDragResize = true;
-                this.PaintScrollerSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) this.PaintScrollerSection(screen);
                 this.Cursor = Cursors.VSplit;
             }
             else if (this.hoverDragResize)
             {
                 this.Cursor = Cursors.Default;
                 this.hoverDragResize = false;
-                this.PaintScrollerSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) this.PaintScrollerSection(screen);
             }
 
             // An empty press point means no press began in the link list since the last release or
@@ -415,7 +415,7 @@ namespace Megaupload_Downloader.Controls
                     // Something counts as selected only when the band covers at least one existing
                     // row.
                     this.isSomethingSelected = Math.Min(ix2, this.downloads.Count) - Math.Max(ix, 0) > 0;
-                    this.PaintLinkSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
                 }
             }
             
@@ -442,7 +442,7 @@ namespace Megaupload_Downloader.Controls
         {
             base.OnMouseDown(e);
             if (this.hoverResize)
-                this.PaintScrollerSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) this.PaintScrollerSection(screen);
             // A press on the grip starts resizing; a press in the link list records the band
             // anchor, and presses elsewhere start no band.
             if (this.hoverDragResize)
@@ -504,7 +504,7 @@ namespace Megaupload_Downloader.Controls
                         {
                             for (int i = Math.Min(fd, ip); i <= Math.Max(fd, ip); ++i)
                                 this.downloads[i].selected = true;
-                            this.PaintLinkSection(this.CreateGraphics());
+                            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
                             ranged = true;
                         }
                         else
@@ -550,6 +550,7 @@ namespace Megaupload_Downloader.Controls
             Graphics gr = this.CreateGraphics();
             this.PaintLinkSection(gr);
             this.PaintInfoSection(gr);
+            gr.Dispose();
         }
 
         protected override void OnMouseClick(MouseEventArgs e)
@@ -874,6 +875,8 @@ namespace Megaupload_Downloader.Controls
                 gr2.DrawRectangle(Pens.Blue, selDraw);
             }
             gr.DrawImage(all, this.linkSection);
+            gr2.Dispose();
+            all.Dispose();
         }
 
         private void PaintScrollerSection(Graphics g)
@@ -923,6 +926,8 @@ namespace Megaupload_Downloader.Controls
             }
 
             g.DrawImage(all, this.scrollerSection);
+            gr.Dispose();
+            all.Dispose();
         }
 
         private void PaintInfoSection(Graphics g)
@@ -969,7 +974,7 @@ namespace Megaupload_Downloader.Controls
             if (howmany != 0)
             {
                 Lang l = Program.Lang;
-                Font f = new Font("Courier", 8);
+                Font f = new Font("Courier", 8), bold = new Font("Courier", 10, FontStyle.Bold);
                 StringFormat sf = new StringFormat();
                 sf.Trimming = StringTrimming.EllipsisCharacter;
                 if (howmany > 1)
@@ -979,7 +984,7 @@ namespace Megaupload_Downloader.Controls
                     gr.DrawImage(MIME.mimeImages[4], 12, 10, 70, 70);
                     Func.DrawFixedFileString(l["MultiFileSelected"].Replace("%d", howmany.ToString()),
                         new Rectangle(97, 20, this.infoSectio.Width - 105, (int)(this.Font.Height * 1.3)),
-                        gr, new Font("Courier", 10, FontStyle.Bold),
+                        gr, bold,
                         Brushes.Black);
                     string g2 = l["MultiFileInfo"].Replace("%a", comp.ToString()).Replace("%b", bad.ToString()).Replace("%c", (compo / howmany).ToString());
                     gr.DrawString(g2, f, Brushes.DarkGray,
@@ -994,7 +999,7 @@ namespace Megaupload_Downloader.Controls
                     gr.DrawImage(MIME.mimeImages[(int)show.Mime.Type], 12, 10, 70, 70);
                     Func.DrawFixedFileString(show.Name == "" ? "N/A" : show.Name,
                         new Rectangle(97, 20, this.infoSectio.Width - 105, (int)(this.Font.Height * 1.3)),
-                        gr, new Font("Courier", 10, FontStyle.Bold),
+                        gr, bold,
                         Brushes.Black);
                     gr.DrawString(show.Mime.Type.ToString(), f, Brushes.DarkGray,
                         new Rectangle(97, 43, this.infoSectio.Width - 105, this.Font.Height), sf);
@@ -1069,9 +1074,12 @@ namespace Megaupload_Downloader.Controls
                         new Rectangle(inv, dim), sf);
                     inv.Y += off + margin;
                 }
+                f.Dispose();
+                bold.Dispose();
             }
             gr.Dispose();
             g.DrawImage(all, r);
+            all.Dispose();
         }
 
         private bool isInElipse(Point p)
@@ -1139,7 +1147,7 @@ namespace Megaupload_Downloader.Controls
             d.OnStateChange += delegate
             {
                 if (this.ParentForm.WindowState != FormWindowState.Minimized)
-                    this.PaintLinkSection(this.CreateGraphics());
+                    using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
             };
             d.OnRedirect += new Download.RedirectHandler(d_OnRedirect);
             downLink ix = new downLink(ref d);
@@ -1148,7 +1156,7 @@ namespace Megaupload_Downloader.Controls
                 this.downloads.Add(ix);
             else
                 this.downloads.Insert(index, ix);
-            this.PaintLinkSection(this.CreateGraphics());
+            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
             // With checkOnAdd, a link is validated as soon as it is added.
             if (Settings.Default.checkOnAdd)
                 d.isValid(true);
@@ -1180,7 +1188,7 @@ namespace Megaupload_Downloader.Controls
                     this.downloads.Insert(i - 1, this.downloads[i]);
                     this.downloads.RemoveAt(i + 1);
                 }
-            this.PaintLinkSection(this.CreateGraphics());
+            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
         }
 
         public void moveDownSelected()
@@ -1193,7 +1201,7 @@ namespace Megaupload_Downloader.Controls
                     this.downloads.Insert(i + 2, this.downloads[i]);
                     this.downloads.RemoveAt(i);
                 }
-            this.PaintLinkSection(this.CreateGraphics());
+            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
         }
 
         public void moveToBottomSelected()
@@ -1208,7 +1216,7 @@ namespace Megaupload_Downloader.Controls
                     this.downloads.RemoveAt(i);
                     c++;
                 }
-            this.PaintLinkSection(this.CreateGraphics());
+            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
         }
 
         public void moveToTopSelected()
@@ -1223,7 +1231,7 @@ namespace Megaupload_Downloader.Controls
                     this.downloads.RemoveAt(i + 1);
                     c++;
                 }
-            this.PaintLinkSection(this.CreateGraphics());
+            using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
         }
 
         public void copyDownloadToClipboard()
@@ -1266,7 +1274,7 @@ namespace Megaupload_Downloader.Controls
                 this.downloads.RemoveAt(i);
             }
             if (c)
-                this.PaintLinkSection(this.CreateGraphics());
+                using (Graphics screen = this.CreateGraphics()) this.PaintLinkSection(screen);
         }
 
         public void startSelectedDownload()

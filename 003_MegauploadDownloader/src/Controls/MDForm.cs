@@ -122,7 +122,7 @@ namespace Megaupload_Downloader.Controls {
 		protected override CreateParams CreateParams {
 			get {
 				CreateParams cp = base.CreateParams;
-				if((cp.ClassStyle & CS_DBLCLKS) != 0) cp.ClassStyle |= CS_DBLCLKS;
+				if((cp.ClassStyle & CS_DBLCLKS) == 0) cp.ClassStyle |= CS_DBLCLKS;
 				// Packs the OS version as Major*10+Minor, so 5.1 gives 51 and 6.0 gives 60. The
 				// drop shadow is added from 51 up.
 				if(Environment.OSVersion.Version.Major * 10 + Environment.OSVersion.Version.Minor >= 51 && (cp.ClassStyle & CS_DROPSHADOW) == 0) cp.ClassStyle |= CS_DROPSHADOW;
@@ -135,12 +135,12 @@ namespace Megaupload_Downloader.Controls {
 			// The top 26 rows start in the TransparencyKey colour, so the pixels the bevelled
 			// corners leave unpainted show through.
 			e.Graphics.FillRectangle(Brushes.Violet, 0, 0, this.Width, 26);
-			e.Graphics.FillRectangle(new SolidBrush(BackColor), 0, 2, this.Width-1, this.Height-3);
-			for(int f = 3; f < 26; f++) e.Graphics.DrawLine(new Pen(barra[f]), 0, f, this.Width, f);
+			using(SolidBrush back = new SolidBrush(BackColor)) e.Graphics.FillRectangle(back, 0, 2, this.Width-1, this.Height-3);
+			for(int f = 3; f < 26; f++) using(Pen line = new Pen(barra[f])) e.Graphics.DrawLine(line, 0, f, this.Width, f);
 			e.Graphics.DrawRectangle(borderPen, 0, 2, this.Width - 1, this.Height - 3);
-			e.Graphics.DrawLine(new Pen(barra[0]), 3, 0, this.Width-3, 0);
-			e.Graphics.DrawLine(new Pen(barra[1]), 2, 1, this.Width - 2, 1);
-			e.Graphics.DrawLine(new Pen(barra[1]), 1, 2, this.Width - 1, 2);
+			using(Pen line = new Pen(barra[0])) e.Graphics.DrawLine(line, 3, 0, this.Width-3, 0);
+			using(Pen line = new Pen(barra[1])) e.Graphics.DrawLine(line, 2, 1, this.Width - 2, 1);
+			using(Pen line = new Pen(barra[1])) e.Graphics.DrawLine(line, 1, 2, this.Width - 1, 2);
 			e.Graphics.DrawLine(borderPen, 0, 2, 2, 0);
 			e.Graphics.DrawLine(borderPen, this.Width - 3, 0, this.Width - 1, 2);
 			if(ShowIcon) e.Graphics.DrawIcon(this.useSmallIcon ? smallIcon : Icon, new Rectangle(5, 5, 16, 16));
@@ -285,7 +285,7 @@ namespace Megaupload_Downloader.Controls {
 					nextListener = User32.SetClipboardViewer(this.Handle);
 				}
 				else {
-					while(!User32.ChangeClipboardChain(this.Handle, nextListener)) ;
+					User32.ChangeClipboardChain(this.Handle, nextListener);
 					nextListener = new IntPtr(0);
 				}
 				clipListener = value;
@@ -306,7 +306,7 @@ namespace Megaupload_Downloader.Controls {
 				this.Hide();
 				this.TrayIcon.Visible = true;
 			}
-			this.OnPaintBackground(new PaintEventArgs(this.CreateGraphics(), this.Bounds));
+			using(Graphics g = this.CreateGraphics()) this.OnPaintBackground(new PaintEventArgs(g, this.Bounds));
 		}
 
 		protected override void OnLoad(EventArgs e) {
