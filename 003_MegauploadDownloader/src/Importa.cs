@@ -34,6 +34,7 @@ namespace Megaupload_Downloader
 		public static string[] ShowDialog(string[] servers) {
 			Import i = new Import(servers);
 			i.ShowDialog();
+			i.Dispose();
 			return i.ReturnVal;
 
 		}
@@ -64,6 +65,7 @@ namespace Megaupload_Downloader
 				s += Encoding.ASCII.GetString(data, 0, R);
 				Application.DoEvents();
 			}
+			srvSck.Close();
 			return s.Substring(s.IndexOf("\r\n\r\n"));
 		}
 
@@ -74,13 +76,13 @@ namespace Megaupload_Downloader
 		private void urlImportClick(object sender, EventArgs e) {
 			try {
 				ImportFromText(getPage(urlTB.Text.Trim()));
-			} catch { }
+			} catch (Exception ex) { Func.Alert(ex.Message); }
 		}
 
 		private void fileImportClick(object sender, EventArgs e) {
 			try {
 				ImportFromText(File.ReadAllText(FileTb.Text));
-			} catch { }
+			} catch (Exception ex) { Func.Alert(ex.Message); }
 		}
 
 		private void browseClick(object sender, EventArgs e) {
