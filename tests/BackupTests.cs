@@ -42,12 +42,16 @@ public class BackupTests
         Assert.False(File.Exists(config));
         while (!Directory.Exists(Path.GetDirectoryName(made))) made = Path.GetDirectoryName(made);
         bool hadCompany = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\garbemex") != null;
+        // The plugins folder holds one plugin of the older kind, which has no options to keep.
+        string plugins = Path.Combine(Path.GetTempPath(), "mdplugins" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(plugins);
+        File.Copy(typeof(OlderPlugin).Assembly.Location, Path.Combine(plugins, "Older.dll"));
         try
         {
             using (var k = Registry.LocalMachine.CreateSubKey(Key))
             {
                 k.SetValue("InstDir", dir);
-                k.CreateSubKey("plugDir").SetValue("server", dir + "plugins");
+                k.CreateSubKey("plugDir").SetValue("server", plugins);
             }
             Directory.CreateDirectory(Path.GetDirectoryName(config));
             File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections><sectionGroup name=\"userSettings\">"
@@ -55,12 +59,14 @@ public class BackupTests
                 + "<userSettings><" + Section + ">" + Values + "</" + Section + "></userSettings></configuration>");
             util.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[0] });
             Assert.Equal("<op>" + Values + "</op>", File.ReadAllText(recovery + Section));
+            Assert.Equal("", File.ReadAllText(recovery + OlderPlugin.server));
         }
         finally
         {
             Registry.LocalMachine.DeleteSubKeyTree(hadCompany ? Key : @"SOFTWARE\garbemex", false);
             if (Directory.Exists(made)) Directory.Delete(made, true);
             if (Directory.Exists(recovery)) Directory.Delete(recovery, true);
+            Directory.Delete(plugins, true);
         }
     }
 
@@ -143,4 +149,13 @@ public class BackupTests
         }
         Ui.FreshFolders();
     }
+}
+
+/// <summary>A plugin of the older kind that 005 backs up: a constant server and static methods.</summary>
+public class OlderPlugin
+{
+    public const string server = "older.example";
+    public static string[] catchLink(string url, string tempDir) => null;
+    public static void setCaptchaType(Type captcha) { }
+    public static string getOptions() => "";
 }

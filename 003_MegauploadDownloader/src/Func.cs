@@ -292,7 +292,7 @@ namespace Megaupload_Downloader
 								{
 									var p = t.GetProperty(node.Attributes["name"].Value);
 									if (p != null)
-										p.SetValue(o, Convert.ChangeType(node.ChildNodes[0].InnerXml, p.PropertyType), null);
+										p.SetValue(o, Convert.ChangeType(node.ChildNodes[0].InnerText, p.PropertyType), null);
 								}
 							}
 							t.GetMethod("Save").Invoke(o, null);

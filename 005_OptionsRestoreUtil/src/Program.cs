@@ -140,7 +140,7 @@ namespace OptionsRestoreUtil
                                             // text is converted with Convert.ChangeType, so the
                                             // property type must be convertible from a string.
                                             PropertyInfo pInf = settingsType.GetProperty(child.Attributes["name"].Value);
-                                            pInf.SetValue(settings, Convert.ChangeType(child.ChildNodes[0].InnerXml, pInf.PropertyType), null);
+                                            pInf.SetValue(settings, Convert.ChangeType(child.ChildNodes[0].InnerText, pInf.PropertyType), null);
                                         }
                                     }
 
@@ -170,7 +170,7 @@ namespace OptionsRestoreUtil
                                 // take no parameters. A null result makes GetBytes throw, which
                                 // ends the whole run.
                                 byte[] bytes = Encoding.UTF8.GetBytes(mInf.Invoke(null, new object[0]) as string);
-                                using (str = File.Create(tempPath + _type.GetField("server").GetRawConstantValue() as string, bytes.Length))
+                                using (str = File.Create(tempPath + _type.GetField("server").GetRawConstantValue() as string, Math.Max(bytes.Length, 1)))
                                     str.Write(bytes, 0, bytes.Length);
                             }
                         }
