@@ -17,6 +17,8 @@ namespace ConsoleApplication1
                     argItems = arg.Split('|');
                     if (argItems.Length == 3)
                     {
+                        if (key != null)
+                            key.Close();
                         if (argItems[0].ToLower() == "remove")
                         {
                             // A missing key yields null, so the next call throws and later pairs
@@ -48,6 +50,8 @@ namespace ConsoleApplication1
                     continue;
                 }
             }
+            if (key != null)
+                key.Close();
         }
     }
 }
