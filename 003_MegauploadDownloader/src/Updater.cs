@@ -52,11 +52,12 @@ namespace Megaupload_Downloader
 			int r = 0;
 			while (!header.Contains("\r\n\r\n") && (r = srvSck.Receive(data, data.Length, SocketFlags.None)) > 0)
 				header += Encoding.ASCII.GetString(data, 0, r);
-			if (!header.Contains("\r\n\r\n"))
+			int headerEnd = header.IndexOf("\r\n\r\n");
+			if (headerEnd < 0)
 				throw new Exception("Invalid server response");
 			// The body starts in the last piece read, after the header's end.
-			int iPos = r - (header.Length - header.IndexOf("\r\n\r\n") - 4);
-			header = header.Remove(header.IndexOf("\r\n\r\n"));
+			int iPos = r - (header.Length - headerEnd - 4);
+			header = header.Remove(headerEnd);
 			FileStream fw = File.Create(p[1]);
 			fw.Write(data, iPos, r - iPos);
 			int length;
