@@ -182,7 +182,7 @@ namespace Megaupload_Downloader
 			MessageBox.Show(p);
 		}
 
-		public static string[] Ussama(string p)
+		public static string[] getLinks(string p)
 		{
 			List<string> R = new List<string>();
 			MatchCollection L = Regex.Matches(p, @"http[s]?\://[0-9a-zA-Z\!\*'\(\);\:@\&=\-\+\$\,/\?%_#\[\]\.]+");

@@ -203,7 +203,7 @@ namespace Megaupload_Downloader
 			
 			bool tooLarge = false;	//too much info in tooltip problem
 			
-			foreach(string link in Func.Ussama(clipboard))
+			foreach(string link in Func.getLinks(clipboard))
 			{
 				Download ndw = new Download(link,this);
 				listControl.addDownload(ref ndw);
@@ -239,7 +239,7 @@ namespace Megaupload_Downloader
 		/// <param name="data">a string</param>
 		private void AddLinksFromString(string data)
 		{
-			foreach (string link in Func.Ussama(data))
+			foreach (string link in Func.getLinks(data))
 			{
 				Download ndw = new Download(link,this);
 				listControl.addDownload(ref ndw);
@@ -376,7 +376,7 @@ namespace Megaupload_Downloader
 			else
 				return;
 			
-			foreach(string link in Func.Ussama(clipboard))
+			foreach(string link in Func.getLinks(clipboard))
 			{
 				Download ndw = new Download(link,this);
 				listControl.addDownload(ref ndw);
@@ -471,7 +471,7 @@ namespace Megaupload_Downloader
                 text = File.ReadAllText(openLinkList.FileName);
             else return;
 
-            foreach (string link in Func.Ussama(text))
+            foreach (string link in Func.getLinks(text))
             {
                 Download ndw = new Download(link,this);
                 listControl.addDownload(ref ndw);

@@ -40,7 +40,7 @@ namespace Megaupload_Downloader.Controls
 
 		private void AddLinks()
 		{
-			foreach (string link in Func.Ussama(links.Text))
+			foreach (string link in Func.getLinks(links.Text))
 			{
 				Download download = new Download(link, list);
 				list.addDownload(ref download);

@@ -630,9 +630,9 @@ namespace Megaupload_Downloader.Controls
             }
             else if (drgevent.Data.GetDataPresent(DataFormats.StringFormat))
                 s = (string)drgevent.Data.GetData(DataFormats.StringFormat);
-            // Each string from Func.Ussama becomes a download, inserted one after another from the
+            // Each string from Func.getLinks becomes a download, inserted one after another from the
             // drop position.
-            foreach (string links in Func.Ussama(s))
+            foreach (string links in Func.getLinks(s))
             {
                 Download dl = new Download(links, this);
                 this.addDownload(ref dl, ix);
@@ -1354,7 +1354,7 @@ namespace Megaupload_Downloader.Controls
                 text = Clipboard.GetText();
             else
                 return;
-            foreach (string links in Func.Ussama(text))
+            foreach (string links in Func.getLinks(text))
             {
                 Download dl = new Download(links, this);
                 this.addDownload(ref dl);
