@@ -290,42 +290,42 @@ namespace Megaupload_Downloader
 		{
 			// Every key used here must exist in the current language; this also runs again
 			// whenever the "lang" setting changes.
-			Lang Wtf = Program.Lang;
+			Lang l = Program.Lang;
 			/// file tab
-            fileToolStripMenuItem.Text = Wtf["File"];
-            apriElencoFileToolStripMenuItem.Text = Wtf["OpenLinkList"];
-            importaLinksToolStripMenuItem.Text = Wtf["ImportLinks"];
-            esportaElencoFileToolStripMenuItem.Text = Wtf["ExportLinkList"];
-            esciToolStripMenuItem.Text = Wtf["Exit"];
+            fileToolStripMenuItem.Text = l["File"];
+            apriElencoFileToolStripMenuItem.Text = l["OpenLinkList"];
+            importaLinksToolStripMenuItem.Text = l["ImportLinks"];
+            esportaElencoFileToolStripMenuItem.Text = l["ExportLinkList"];
+            esciToolStripMenuItem.Text = l["Exit"];
 			/// modify tab
-			modificaToolStripMenuItem.Text = Wtf["Change"];
-			copiaIndirizzoToolStripMenuItem.Text = Wtf["CopyLink"];
-			incollaLinkToolStripMenuItem.Text = Wtf["PasteLink"];
-			eliminaLinkToolStripMenuItem.Text = Wtf["DeleteLink"];
+			modificaToolStripMenuItem.Text = l["Change"];
+			copiaIndirizzoToolStripMenuItem.Text = l["CopyLink"];
+			incollaLinkToolStripMenuItem.Text = l["PasteLink"];
+			eliminaLinkToolStripMenuItem.Text = l["DeleteLink"];
 			/// strumenti tab
-			apriCartellaDeiFileScaricatiToolStripMenuItem.Text = Wtf["OpenDownloadFolder"];
-            pulisciFileTemporaneiToolStripMenuItem.Text = Wtf["ClearTemp"];
-            opzioniToolStripMenuItem.Text = Wtf["Options"];
+			apriCartellaDeiFileScaricatiToolStripMenuItem.Text = l["OpenDownloadFolder"];
+            pulisciFileTemporaneiToolStripMenuItem.Text = l["ClearTemp"];
+            opzioniToolStripMenuItem.Text = l["Options"];
 			/// Info tab
-			websiteToolStripMenuItem.Text = Wtf["Website"];
-			visitBugPageToolStripMenuItem.Text = Wtf["VisitErrorPage"];
-			visitThisProjectsPageToolStripMenuItem.Text = Wtf["VisitProjectPage"];
-			reportABugToolStripMenuItem.Text = Wtf["ReportABug"];
-			controllaAggiornamentiToolStripMenuItem.Text = Wtf["Updates"];
-			infoToolStripMenuItem.Text = Wtf["License"];
+			websiteToolStripMenuItem.Text = l["Website"];
+			visitBugPageToolStripMenuItem.Text = l["VisitErrorPage"];
+			visitThisProjectsPageToolStripMenuItem.Text = l["VisitProjectPage"];
+			reportABugToolStripMenuItem.Text = l["ReportABug"];
+			controllaAggiornamentiToolStripMenuItem.Text = l["Updates"];
+			infoToolStripMenuItem.Text = l["License"];
 			///ButtonsBar
-			startIt.Text = Wtf["DownloadStart"];
-			pauseIt.Text = Wtf["DownloadPause"];
-			stopIt.Text = Wtf["DownloadStop"];
-			deleteIt.Text = Wtf["DeleteLink"];
-			pasteIt.Text = Wtf["PasteLink"];
-			opendDownloadFolder.Text = Wtf["OpenDownloadFolder"];
-			topMove.Text = Wtf["moveTop"];
-			upMove.Text = Wtf["moveUp"];
-			downMove.Text = Wtf["moveDown"];
-			bottomMove.Text = Wtf["moveBottom"];
-			options.Text = Wtf["Options"];
-			downloadBar.Text = Wtf["AddDownload"];
+			startIt.Text = l["DownloadStart"];
+			pauseIt.Text = l["DownloadPause"];
+			stopIt.Text = l["DownloadStop"];
+			deleteIt.Text = l["DeleteLink"];
+			pasteIt.Text = l["PasteLink"];
+			opendDownloadFolder.Text = l["OpenDownloadFolder"];
+			topMove.Text = l["moveTop"];
+			upMove.Text = l["moveUp"];
+			downMove.Text = l["moveDown"];
+			bottomMove.Text = l["moveBottom"];
+			options.Text = l["Options"];
+			downloadBar.Text = l["AddDownload"];
 			//Download list and custom controls
 			listControl.loadLangs();
 		}
