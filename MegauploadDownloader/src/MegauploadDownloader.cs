@@ -67,12 +67,12 @@ namespace Megaupload_Downloader
 				if(e.Button == MouseButtons.Middle)
 				{
 					string[] info = listControl.GetInfoString();
-					NotifyIcon senic = sender as NotifyIcon;
+					NotifyIcon tray = sender as NotifyIcon;
 					// The "Infos" language string must hold at least four '|'-separated parts: a
 					// title followed by three labels that pair with the three values from
 					// GetInfoString.
-					string[] temp = Program.Lang["Infos"].Split('|');
-					senic.ShowBalloonTip(1500,temp[0],temp[1]+info[0]+"\r\n"+temp[2]+info[1]+"\r\n"+temp[3]+info[2],ToolTipIcon.Info);
+					string[] labels = Program.Lang["Infos"].Split('|');
+					tray.ShowBalloonTip(1500,labels[0],labels[1]+info[0]+"\r\n"+labels[2]+info[1]+"\r\n"+labels[3]+info[2],ToolTipIcon.Info);
 				}
 			};
 
@@ -259,22 +259,22 @@ namespace Megaupload_Downloader
 			
 			Graphics gr =  Graphics.FromImage(bm);
 			
-			string[] Infos = Program.Lang["Infos"].Split('|');
+			string[] labels = Program.Lang["Infos"].Split('|');
 			
 			gr.Clear(BackColor);
 			gr.DrawLine(Megaupload_Downloader.Controls.MDRenderer.downline,0,0,bm.Width,0);
-			gr.DrawString(Infos[1]+infos[0],Font,Brushes.Black,2,2);
-			gr.DrawString(Infos[2]+infos[1],Font,Brushes.Black,r.Right+40,2);
+			gr.DrawString(labels[1]+infos[0],Font,Brushes.Black,2,2);
+			gr.DrawString(labels[2]+infos[1],Font,Brushes.Black,r.Right+40,2);
 			
 			// Column positions build on each other. If "Download attivi: " measures 90 px, r.Right
-			// is 92 and the second column starts at 132; if Infos[2] then measures 60 px, r.Right
+			// is 92 and the second column starts at 132; if labels[2] then measures 60 px, r.Right
 			// is 192 and the third column starts at 267.
 			r.X = r.Right+40;
-			r.Width = TextRenderer.MeasureText(Infos[2],Font).Width;
+			r.Width = TextRenderer.MeasureText(labels[2],Font).Width;
 			
 			// While the update menu item is disabled, an update check is running, and the bar
 			// shows that.
-			gr.DrawString(Infos[3]+infos[2]+(controllaAggiornamentiToolStripMenuItem.Enabled ? "" : "      "+Program.Lang["doingUpdate"]),Font,Brushes.Black,r.Right+75,2);
+			gr.DrawString(labels[3]+infos[2]+(controllaAggiornamentiToolStripMenuItem.Enabled ? "" : "      "+Program.Lang["doingUpdate"]),Font,Brushes.Black,r.Right+75,2);
 			
 			// The bar is drawn off-screen first and then copied over the bottom 17 pixels of the
 			// window in one step.
@@ -524,15 +524,15 @@ namespace Megaupload_Downloader
         	// re-enabling the menu item has to go through Invoke. Once the updater has started the
         	// new version, the window closes there, as File > Exit does.
         	AsyncUpdateDelegate updt = new AsyncUpdateDelegate(Program.Update);
-        	ToolStripMenuItem thi = (ToolStripMenuItem)sender;
+        	ToolStripMenuItem item = (ToolStripMenuItem)sender;
         	
         	// The disabled item blocks a second check while one is running and also turns on the
         	// update note in the info bar.
-        	thi.Enabled = false;	// si poteva mettere ovviamente il button.Update() ma ho preferito questo
+        	item.Enabled = false;	// si poteva mettere ovviamente il button.Update() ma ho preferito questo
         	
         	updt.BeginInvoke(true,new AsyncCallback(delegate(IAsyncResult ar) {
 				Invoke(new genericHandler(delegate() {
-					thi.Enabled = true;
+					item.Enabled = true;
 					try { updt.EndInvoke(ar); }
 					catch (Exception ex) { Func.Alert(ex.Message); }
 					if (updateClosing)

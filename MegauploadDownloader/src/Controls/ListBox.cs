@@ -1398,8 +1398,8 @@ namespace Megaupload_Downloader.Controls
                 d.Add(y);
             }
             Func.saveEntries(d.ToArray());
-            MegauploadDownloader asd = (this.ParentForm as MegauploadDownloader);
-            if (asd.ShutDownOnDOwnloadEnd)
+            MegauploadDownloader main = (this.ParentForm as MegauploadDownloader);
+            if (main.ShutDownOnDOwnloadEnd)
             {
                 // The shutdown happens only when every row is complete or broken.
                 bool allDone = true;
@@ -1411,7 +1411,7 @@ namespace Megaupload_Downloader.Controls
                     }
                 if (allDone)
                 {
-                    asd.updateClosing = true;
+                    main.updateClosing = true;
                     Func.ShutDown();
                     return;
                 }
