@@ -86,7 +86,7 @@ public class BackupTests
             Directory.CreateDirectory(recovery);
             File.WriteAllText(recovery + Section, "<op>" + Values + "</op>");
             File.WriteAllText(recovery + "www.youtube.com", wanted);
-            Func.UpdateOptionsFormBackupFile();
+            Func.UpdateOptionsFromBackupFile();
             Assert.Equal("English", Settings.Default.lang);
             Assert.False(Settings.Default.askClose);
             Assert.Equal(7, Settings.Default.retryWait);
@@ -123,7 +123,7 @@ public class BackupTests
             form.Show();
             Ui.Pump(() => false, 300);
             ((ToolStripMenuItem)typeof(MegauploadDownloader).GetField("spegniIlComputerAlTermineDeiDownloadToolStripMenuItem", inst).GetValue(form)).PerformClick();
-            Assert.True(form.ShutDownOnDOwnloadEnd);
+            Assert.True(form.ShutDownOnDownloadEnd);
             var list = (Megaupload_Downloader.Controls.ListBox)typeof(MegauploadDownloader).GetField("listControl", inst).GetValue(form);
             Download a = new Download(server.Url + "/a.bin", list), b = new Download(server.Url + "/b.bin", list);
             list.addDownload(ref a);

@@ -255,7 +255,7 @@ namespace Megaupload_Downloader
 			return R;
 		}
 
-		internal static void UpdateOptionsFormBackupFile()
+		internal static void UpdateOptionsFromBackupFile()
 		{
 			string backupDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+"\\opRecovery\\";
 			if(!Directory.Exists(backupDir))

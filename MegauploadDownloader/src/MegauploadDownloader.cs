@@ -513,7 +513,7 @@ namespace Megaupload_Downloader
         /// <summary>
         /// Reads the check state of the shutdown menu item, which toggles itself on click.
         /// </summary>
-        public bool ShutDownOnDOwnloadEnd {
+        public bool ShutDownOnDownloadEnd {
         	get { return spegniIlComputerAlTermineDeiDownloadToolStripMenuItem.Checked; }
         }
 

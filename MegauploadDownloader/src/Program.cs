@@ -46,7 +46,7 @@ namespace Megaupload_Downloader
 				}
 				Directory.SetCurrentDirectory(appPath);
 				loadPlugins();
-				Func.UpdateOptionsFormBackupFile();
+				Func.UpdateOptionsFromBackupFile();
 				foreach (string dir in new string[] { Settings.Default.downDir, Settings.Default.tempDir, Settings.Default.utilityDir })
 					Directory.CreateDirectory(dir);
 				Application.EnableVisualStyles();

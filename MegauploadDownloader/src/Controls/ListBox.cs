@@ -1399,7 +1399,7 @@ namespace Megaupload_Downloader.Controls
             }
             Func.saveEntries(d.ToArray());
             MegauploadDownloader main = (this.ParentForm as MegauploadDownloader);
-            if (main.ShutDownOnDOwnloadEnd)
+            if (main.ShutDownOnDownloadEnd)
             {
                 // The shutdown happens only when every row is complete or broken.
                 bool allDone = true;
