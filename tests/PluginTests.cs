@@ -231,6 +231,6 @@ public class PluginTests
         var utilities = P("www.filefactory.com").GetType().Assembly.GetType("BasePlugin.Utilities");
         var page = "<script>var a = 'http://127.0.0.1/d';\nvar f = function() { return a + 'l/' + ['abc', 'name.zip'].join('/'); };\nf();</script>";
         var js = System.Text.RegularExpressions.Regex.Match(page, "var.*\\(\\);", System.Text.RegularExpressions.RegexOptions.Singleline).Value; // catchLink's cut
-        Assert.Equal("http://127.0.0.1/dl/abc/name.zip", utilities.GetMethod("javaEvalutate").Invoke(null, new object[] { js }).ToString());
+        Assert.Equal("http://127.0.0.1/dl/abc/name.zip", utilities.GetMethod("javascriptEvaluate").Invoke(null, new object[] { js }).ToString());
     }
 }

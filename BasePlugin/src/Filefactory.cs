@@ -73,7 +73,7 @@ namespace BasePlugin
 
             res = Regex.Match(res, "var.*\\(\\);", RegexOptions.Singleline).Value;
 
-            res = Utilities.javaEvalutate(res).ToString();
+            res = Utilities.javascriptEvaluate(res).ToString();
             return new string[] { res, "", "30" };
         }
 

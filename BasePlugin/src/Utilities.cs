@@ -29,7 +29,7 @@ namespace BasePlugin {
 			return recursively ? getRedirect(temp, true) : temp;
 		}
 
-		public static object javaEvalutate(string js) {
+		public static object javascriptEvaluate(string js) {
 			if(js.Trim() == "") throw new ArgumentException("Deve esserci qualcosa da compilare!!");
 			return Eval.JScriptEvaluate(js, VsaEngine.CreateEngine());
 		}

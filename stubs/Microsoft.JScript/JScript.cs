@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.JScript, used where the build is not on Windows (Mono has no such
-// assembly). It holds only what BasePlugin.Utilities.javaEvalutate calls, and hands the
+// assembly). It holds only what BasePlugin.Utilities.javascriptEvaluate calls, and hands the
 // evaluation to the Jint interpreter.
 namespace Microsoft.JScript
 {
