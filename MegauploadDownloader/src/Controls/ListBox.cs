@@ -43,7 +43,7 @@ namespace Megaupload_Downloader.Controls
         private int fdtd;
         bool ctrl, shift, isSomethingSelected, hoverResize, hoverDragResize, isInfoHidden, resizing;
         int mvIx;
-        Rectangle selection, selDraw, linkSection, infoSectio, scrollerSection;
+        Rectangle selection, selDraw, linkSection, infoSection, scrollerSection;
         ContextMenuStrip selected, unselected;
         float angle;
         int fh;
@@ -728,7 +728,7 @@ namespace Megaupload_Downloader.Controls
             // snapshot in info is drawn over it instead.
             this.isInfoHidden = true;
 
-            Bitmap info = new Bitmap(this.infoSectio.Width, this.infoSectio.Height);
+            Bitmap info = new Bitmap(this.infoSection.Width, this.infoSection.Height);
             Bitmap all = new Bitmap(this.Width, this.Height);
 
             this.PaintInfoSection(Graphics.FromImage(info), new Rectangle(Point.Empty, info.Size));
@@ -758,8 +758,8 @@ namespace Megaupload_Downloader.Controls
                 // against it.
                 this.scrollerSection.X = (int)((this.Width - 21) - d * Settings.Default.infoWidth);
                 this.linkSection.Width = this.scrollerSection.X - 3;
-                this.infoSectio.X = this.scrollerSection.Right;
-                gr.DrawImage(info, this.scrollerSection.Right, this.infoSectio.Y, Settings.Default.infoWidth, this.infoSectio.Height);
+                this.infoSection.X = this.scrollerSection.Right;
+                gr.DrawImage(info, this.scrollerSection.Right, this.infoSection.Y, Settings.Default.infoWidth, this.infoSection.Height);
 
                 // The white overlay is opaque at d = 0 and clear at d = 1, so the panel fades as
                 // it slides.
@@ -767,7 +767,7 @@ namespace Megaupload_Downloader.Controls
                     new SolidBrush(Color.FromArgb(
                     (int)((1 - d) * 255), 
                     Color.White)), 
-                    this.infoSectio);
+                    this.infoSection);
 
                 this.PaintLinkSection(gr);
                 this.PaintScrollerSection(gr);
@@ -935,7 +935,7 @@ namespace Megaupload_Downloader.Controls
             // When hidden nothing is painted; the animation calls the other overload directly.
             if (this.isInfoHidden)
                 return;
-            this.PaintInfoSection(g, this.infoSectio);
+            this.PaintInfoSection(g, this.infoSection);
         }
 
         private void PaintInfoSection(Graphics g, Rectangle r)
@@ -983,31 +983,31 @@ namespace Megaupload_Downloader.Controls
                     gr.DrawImage(MIME.mimeImages[4], 14, 12, 70, 70);
                     gr.DrawImage(MIME.mimeImages[4], 12, 10, 70, 70);
                     Func.DrawFixedFileString(l["MultiFileSelected"].Replace("%d", howmany.ToString()),
-                        new Rectangle(97, 20, this.infoSectio.Width - 105, (int)(this.Font.Height * 1.3)),
+                        new Rectangle(97, 20, this.infoSection.Width - 105, (int)(this.Font.Height * 1.3)),
                         gr, bold,
                         Brushes.Black);
                     string g2 = l["MultiFileInfo"].Replace("%a", comp.ToString()).Replace("%b", bad.ToString()).Replace("%c", (compo / howmany).ToString());
                     gr.DrawString(g2, f, Brushes.DarkGray,
-                        new Rectangle(97, 43, this.infoSectio.Width - 105, this.Font.Height), sf);
+                        new Rectangle(97, 43, this.infoSection.Width - 105, this.Font.Height), sf);
                     gr.DrawString(error.ToString() + " " + l["Errors"].ToLower(),
                         f, Brushes.DarkGray,
-                        new Rectangle(97, 63, this.infoSectio.Width - 105, this.Font.Height), sf);
+                        new Rectangle(97, 63, this.infoSection.Width - 105, this.Font.Height), sf);
                     
                 }
                 else
                 {
                     gr.DrawImage(MIME.mimeImages[(int)show.Mime.Type], 12, 10, 70, 70);
                     Func.DrawFixedFileString(show.Name == "" ? "N/A" : show.Name,
-                        new Rectangle(97, 20, this.infoSectio.Width - 105, (int)(this.Font.Height * 1.3)),
+                        new Rectangle(97, 20, this.infoSection.Width - 105, (int)(this.Font.Height * 1.3)),
                         gr, bold,
                         Brushes.Black);
                     gr.DrawString(show.Mime.Type.ToString(), f, Brushes.DarkGray,
-                        new Rectangle(97, 43, this.infoSectio.Width - 105, this.Font.Height), sf);
+                        new Rectangle(97, 43, this.infoSection.Width - 105, this.Font.Height), sf);
                     gr.DrawString(
                         show.DownloadLength == 0 ? "N/A" : Func.getByteFormat(show.DownloadLength),
                         f,
                         Brushes.DarkGray,
-                        new Rectangle(97, 63, this.infoSectio.Width - 105, this.Font.Height), sf);
+                        new Rectangle(97, 63, this.infoSection.Width - 105, this.Font.Height), sf);
                     string[] names = new string[]{
                         "URL",
                         l["LinkState"],
@@ -1032,7 +1032,7 @@ namespace Megaupload_Downloader.Controls
                     y = 90;
                     // Values start 15 pixels right of the widest label.
                     Point inv = new Point(mgx + 15, y);
-                    Size dim = new Size(this.infoSectio.Width - inv.X - 8, off);
+                    Size dim = new Size(this.infoSection.Width - inv.X - 8, off);
                     gr.DrawString(show.BaseUrl, f, Brushes.Black, new Rectangle(inv, dim), sf);
                     inv.Y += off + margin;
                     gr.DrawString(show.State == Download.Stato.Broken ?
@@ -1110,14 +1110,14 @@ namespace Megaupload_Downloader.Controls
                 Settings.Default.infoWidth=  150;
             // Info panel on the right inside the 1-pixel border, the 20-pixel scroller strip to
             // its left (or at the right edge when hidden), and the link list filling the rest.
-            this.infoSectio = new Rectangle(this.Width - 1 - Settings.Default.infoWidth, 1,
+            this.infoSection = new Rectangle(this.Width - 1 - Settings.Default.infoWidth, 1,
                 Settings.Default.infoWidth, this.Height - 2);
             if (!this.isInfoHidden)
-                this.scrollerSection = new Rectangle(this.infoSectio.X - 20,
-                    this.infoSectio.Y, 20, this.infoSectio.Height);
+                this.scrollerSection = new Rectangle(this.infoSection.X - 20,
+                    this.infoSection.Y, 20, this.infoSection.Height);
             else
                 this.scrollerSection = new Rectangle(this.Width - 20,
-                    this.infoSectio.Y, 20, this.infoSectio.Height);
+                    this.infoSection.Y, 20, this.infoSection.Height);
             this.linkSection = new Rectangle(3, 2, this.scrollerSection.X - 3, this.Height - 4);
 
             // 57.2957... converts radians to degrees for DrawArc. With height 150: 3200 + 150 × 70
@@ -1465,7 +1465,7 @@ namespace Megaupload_Downloader.Controls
                 Func.saveEntries(d.ToArray());
                 foreach (downLink l in this.downloads)
                     l.down.Dispose();
-                Settings.Default.infoWidth = this.infoSectio.Width;
+                Settings.Default.infoWidth = this.infoSection.Width;
                 Settings.Default.Save();
                 this.downloads.Clear();
             }
