@@ -10,19 +10,19 @@ namespace Megaupload_Downloader{
 	public class Download:IDisposable{
 		public delegate void RedirectHandler(object sender,RedirectEventArgs e);
 		public class RedirectEventArgs:EventArgs{
-			private System.Uri __url;
+			private System.Uri url;
 			private bool strt;
-			private bool let;
+			private bool allow;
 			private DwnPlugin plug;
 			internal RedirectEventArgs(System.Uri url,DwnPlugin p){
 				this.strt=false;
-				this.let=true;
-				this.__url=url;
+				this.allow=true;
+				this.url=url;
 				this.plug=p;
 			}
 			public System.Uri URL{
 				get{
-					return this.__url;
+					return this.url;
 				}
 			}
 			public bool Start{
@@ -34,9 +34,9 @@ namespace Megaupload_Downloader{
 			}			
 			public bool AllowRedirect{
 				get{
-					return this.let;
+					return this.allow;
 				}set{
-					this.let=value;
+					this.allow=value;
 				}
 			}
 			public DwnPlugin Plugin{

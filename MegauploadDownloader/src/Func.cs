@@ -128,13 +128,13 @@ namespace Megaupload_Downloader
 			return null;
 		}
 
-		public static Socket initSock(Uri __url)
+		public static Socket initSock(Uri url)
 		{
 			Socket _s = null;
-			IPHostEntry hostEntry = Dns.GetHostEntry(__url.Host);
+			IPHostEntry hostEntry = Dns.GetHostEntry(url.Host);
 			foreach (IPAddress address in hostEntry.AddressList)
 			{
-				IPEndPoint ipe = new IPEndPoint(address, __url.Port);
+				IPEndPoint ipe = new IPEndPoint(address, url.Port);
 				Socket tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 				try { tempSocket.Connect(ipe); }
 				catch (SocketException) { tempSocket.Close(); continue; }
