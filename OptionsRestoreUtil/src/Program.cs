@@ -30,7 +30,7 @@ namespace OptionsRestoreUtil
         {
             try
             {
-                string instDir, plugLoc, tempPath, appName, appTypeSuffix, appVer, reqAppName = "Megaupload Downloader.exe", combinedPath, tmpPath;
+                string instDir, plugLoc, tempPath, appName, appTypeSuffix, appVer, reqAppName = "Megaupload Downloader.exe", combinedPath, configPath;
                 Assembly asm;
 
                 // If this key or its plugDir subkey is missing, the null dereference lands in the
@@ -70,17 +70,17 @@ namespace OptionsRestoreUtil
                 appTypeSuffix = GetTypeAndHashSuffix(asm.Evidence, exePath);
 
                 // A missing suffix nulls appName, and CombineIfValid then passes null all the way
-                // to tmpPath, so File.OpenRead throws and the run ends.
+                // to configPath, so File.OpenRead throws and the run ends.
                 appName = !string.IsNullOrEmpty(appName) && !string.IsNullOrEmpty(appTypeSuffix) ? appName + appTypeSuffix : null;
 
                 appVer = Validate(appVer, false);
                 combinedPath = CombineIfValid(CombineIfValid(tempPath, appName), appVer);
 
-                tmpPath = null;
+                configPath = null;
                 tempPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
                 if (Path.IsPathRooted(tempPath))
-                    tmpPath = CombineIfValid(CombineIfValid(tempPath, combinedPath), "user.config");
+                    configPath = CombineIfValid(CombineIfValid(tempPath, combinedPath), "user.config");
 
                 tempPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 tempPath += "\\opRecovery\\";
@@ -95,7 +95,7 @@ namespace OptionsRestoreUtil
                 XmlDocument xDoc = new XmlDocument();
                 Stream str;
 
-                using (str = File.OpenRead(tmpPath))
+                using (str = File.OpenRead(configPath))
                     xDoc.Load(str);
 
                 List<Assembly> plugins = new List<Assembly>();
