@@ -979,9 +979,9 @@ namespace Megaupload_Downloader.Controls
                 sf.Trimming = StringTrimming.EllipsisCharacter;
                 if (howmany > 1)
                 {
-                    gr.DrawImage(MIME.mimeImages[4], 16, 14, 70, 70);
-                    gr.DrawImage(MIME.mimeImages[4], 14, 12, 70, 70);
-                    gr.DrawImage(MIME.mimeImages[4], 12, 10, 70, 70);
+                    gr.DrawImage(MIME.mimeImages[(int)MIME.Kind.File], 16, 14, 70, 70);
+                    gr.DrawImage(MIME.mimeImages[(int)MIME.Kind.File], 14, 12, 70, 70);
+                    gr.DrawImage(MIME.mimeImages[(int)MIME.Kind.File], 12, 10, 70, 70);
                     Func.DrawFixedFileString(l["MultiFileSelected"].Replace("%d", howmany.ToString()),
                         new Rectangle(97, 20, this.infoSection.Width - 105, (int)(this.Font.Height * 1.3)),
                         gr, bold,
@@ -1120,10 +1120,10 @@ namespace Megaupload_Downloader.Controls
                     this.infoSection.Y, 20, this.infoSection.Height);
             this.linkSection = new Rectangle(3, 2, this.scrollerSection.X - 3, this.Height - 4);
 
-            // 57.2957... converts radians to degrees for DrawArc. With height 150: 3200 + 150 × 70
+            // Func.toGrad converts radians to degrees for DrawArc. With height 150: 3200 + 150 × 70
             // = 13700, its root ≈ 117.05, l ≈ 0.342, angle ≈ 70°.
             double l = 40 / Math.Sqrt((float)(3200 + this.Height * (this.Height - 80)));
-            angle = (float)(Math.Acos(l) * 57.2957795130823);
+            angle = (float)(Math.Acos(l) * Func.toGrad);
         }
 
         public void addDownload(ref Download d)

@@ -286,7 +286,7 @@ namespace Megaupload_Downloader.Controls {
 				}
 				else {
 					User32.ChangeClipboardChain(this.Handle, nextListener);
-					nextListener = new IntPtr(0);
+					nextListener = IntPtr.Zero;
 				}
 				clipListener = value;
 			}
