@@ -536,7 +536,7 @@ namespace Megaupload_Downloader{
 				if(file.Length<this.downloadLength) throw new NoServerAnswerException();
 				file.Dispose();
 				this.sock.Close();
-				string checkName=(String)name.Clone();
+				string checkName=name;
 				if(File.Exists(Properties.Settings.Default.downDir+checkName)){
 					int num,dot=checkName.LastIndexOf(".")<0?checkName.Length:checkName.LastIndexOf(".");
 					for(num=0;File.Exists(Properties.Settings.Default.downDir+checkName.Insert(dot,"("+num.ToString()+")"));num++);

@@ -23,7 +23,7 @@ namespace Megaupload_Downloader
 
 		public static string getByteFormat(long bytes)
 		{
-			float val = (float)bytes;
+			float val = bytes;
 			int step = 0;
 			while(val >= 1024)
 			{
@@ -40,8 +40,7 @@ namespace Megaupload_Downloader
 			// Above one day only whole days are shown. Otherwise 3725 gives "1:02:05".
 			if(sec > 24*60*60)
 			{
-				int _s = sec / (24 * 60 * 60);
-				return _s + Program.Lang["days"];
+				return sec / (24 * 60 * 60) + Program.Lang["days"];
 			}
 			int s = sec % 60;
 			string ss = s.ToString("00");

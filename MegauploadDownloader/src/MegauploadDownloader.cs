@@ -181,7 +181,7 @@ namespace Megaupload_Downloader
 
 			if (Clipboard.GetData("HTML Format") != null)
 			{
-				clipboard = (string)Clipboard.GetData("HTML Format").ToString();
+				clipboard = Clipboard.GetData("HTML Format").ToString();
 			
 				// The HTML clipboard header gives StartHTML and EndHTML offsets in the bytes of the
 				// UTF-8 text; with StartHTML:105 and EndHTML:300, 195 bytes from byte 105 are kept.
@@ -364,7 +364,7 @@ namespace Megaupload_Downloader
 
 			if (Clipboard.GetData("HTML Format") != null)
 			{
-				clipboard = (string)Clipboard.GetData("HTML Format").ToString();
+				clipboard = Clipboard.GetData("HTML Format").ToString();
 			
 				Match m = Regex.Match(clipboard, "StartHTML\\:([0-9]*)(.)*EndHTML\\:([0-9]*)", RegexOptions.IgnoreCase|RegexOptions.Singleline);
 				int start = int.Parse(m.Groups[1].Value);

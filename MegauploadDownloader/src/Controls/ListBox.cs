@@ -721,7 +721,7 @@ namespace Megaupload_Downloader.Controls
                 // Entered first on a thread-pool thread with a fourth, null argument; it
                 // re-invokes itself on the UI thread with three. The outer array is Invoke's
                 // argument list and the inner one becomes the params array.
-                this.Invoke((Delegate)new multiArgumentedHandler(this.anim), new object[] { new object[] { o[0], o[1], o[2] } });
+                this.Invoke(new multiArgumentedHandler(this.anim), new object[] { new object[] { o[0], o[1], o[2] } });
                 return;
             }
             // Marked hidden for the animation so the OnPaint below leaves the info area blank; the
@@ -1122,7 +1122,7 @@ namespace Megaupload_Downloader.Controls
 
             // Func.toGrad converts radians to degrees for DrawArc. With height 150: 3200 + 150 × 70
             // = 13700, its root ≈ 117.05, l ≈ 0.342, angle ≈ 70°.
-            double l = 40 / Math.Sqrt((float)(3200 + this.Height * (this.Height - 80)));
+            double l = 40 / Math.Sqrt(3200 + this.Height * (this.Height - 80));
             angle = (float)(Math.Acos(l) * Func.toGrad);
         }
 

@@ -99,7 +99,7 @@ namespace Megaupload_Downloader.Controls {
 
 			// Samples column 0, rows 0–25, of the title-bar resource. The image must be at least
 			// 26 pixels tall.
-			for(int i = 0; i < 26; i++) barra[i] = (((Bitmap)Resources.atd)).GetPixel(0, i);
+			for(int i = 0; i < 26; i++) barra[i] = Resources.atd.GetPixel(0, i);
 			
 			this.BackColor = Color.FromArgb(224, 244, 255);      
 			InitializeComponent();
@@ -232,7 +232,7 @@ namespace Megaupload_Downloader.Controls {
 		}
 
 		protected virtual void OnClipboardDraw(EventArgs e) {
-			this.clipboardDraw((object)Clipboard.GetDataObject(), e);
+			this.clipboardDraw(Clipboard.GetDataObject(), e);
 		}
 
 		public override string Text {
