@@ -1050,12 +1050,12 @@ namespace Megaupload_Downloader.Controls
                         new Rectangle(inv, dim), sf);
                     inv.Y += off + margin;
                     // Remaining bytes divided by bytes per second; needs a known length, non-zero
-                    // speed and a state other than Unknown.
+                    // speed and a state other than Stopped.
                     gr.DrawString(show.Speed > 0 && show.DownloadLength > 0 && show.State != Download.Stato.Stopped ? Func.getSecondsFormat((int)((show.DownloadLength-show.Downloaded) / show.Speed)) : "N/A",
                         f, Brushes.Black,
                         new Rectangle(inv, dim), sf);
                     inv.Y += off + margin;
-                    // For complete, broken and unknown downloads StartTime is shown as is;
+                    // For complete, broken and stopped downloads StartTime is shown as is;
                     // otherwise the time since it is measured with TickCount. Both are
                     // milliseconds, hence the /1000.
                     gr.DrawString(Func.getSecondsFormat(
@@ -1318,7 +1318,7 @@ namespace Megaupload_Downloader.Controls
                     l.down.stopDownload();
                     c = true;
                 }
-            // With nothing selected, Stop applies to every download not in the Unknown state.
+            // With nothing selected, Stop applies to every download not in the Stopped state.
             if (c)
                 return;
             foreach (downLink l in this.downloads)
@@ -1328,7 +1328,7 @@ namespace Megaupload_Downloader.Controls
 
         private void startDownloads()
         {
-            // Unknown and paused links start in list order; a host that allows one download at a
+            // Stopped and paused links start in list order; a host that allows one download at a
             // time takes only the first of them in a pass.
             foreach (downLink l in downloads)
                 if (l.down.State == Download.Stato.Stopped || l.down.State == Download.Stato.Paused)
