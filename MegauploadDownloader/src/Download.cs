@@ -245,6 +245,7 @@ namespace Megaupload_Downloader{
 			this.mime=new MIME();
 		}
 		public void Dispose(){
+			this.owner=null;
 			if(this.download!=null) this.download.Abort();
 			if(this.starter!=null) this.starter.Abort();
 			this.baseUrl=null;
@@ -257,9 +258,7 @@ namespace Megaupload_Downloader{
 			this.speed=0;
 			if(this.sock!=null) this.sock.Close();
 			this.sock=null;
-			if(File.Exists(Properties.Settings.Default.tempDir+this.TempName)) File.Delete(Properties.Settings.Default.tempDir+this.TempName);
 			tempName="";
-			this.owner=null;
 		}
 		public void startDownload(){
 			if(this.state==Stato.Broken){

@@ -1463,8 +1463,13 @@ namespace Megaupload_Downloader.Controls
                     d.Add(y);
                 }
                 Func.saveEntries(d.ToArray());
+                // A download's Dispose clears its names and aborts its transfer, whose abort must not
+                // save the list again over the names just saved.
                 foreach (downLink l in this.downloads)
+                {
+                    l.down.OnDownloadAbort -= d_OnDownloadAbort;
                     l.down.Dispose();
+                }
                 Settings.Default.infoWidth = this.infoSection.Width;
                 Settings.Default.Save();
                 this.downloads.Clear();
