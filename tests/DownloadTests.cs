@@ -129,22 +129,21 @@ public class DownloadTests
         // One row paused and one still running at File > Exit; the next start restores both paused and finishes them.
         Ui.FreshFolders();
         var links = new[] { "a", "b" }.Select(n => Url(SlowServer(content)).Replace("data", n)).ToArray();
-        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         foreach (bool restart in new[] { false, true })
         {
             var form = new MegauploadDownloader();
             form.Show();
-            var list = (Megaupload_Downloader.Controls.ListBox)typeof(MegauploadDownloader).GetField("listControl", flags).GetValue(form);
+            var list = MainWindowTests.Get<Megaupload_Downloader.Controls.ListBox>(form, "listControl");
             if (!restart)
                 foreach (var link in links) { var d = new Download(link, list); list.addDownload(ref d); }
-            var rows = ((System.Collections.IList)list.GetType().GetField("downloads", flags).GetValue(list)).Cast<object>().Select(l => (Download)l.GetType().GetField("down").GetValue(l)).ToArray();
+            var rows = MainWindowTests.Get<System.Collections.IList>(list, "downloads").Cast<object>().Select(l => MainWindowTests.Get<Download>(l, "down")).ToArray();
             Assert.Equal(links, rows.Select(d => d.BaseUrl));
             Assert.All(rows, d => Assert.Equal(restart ? Download.Stato.Paused : Download.Stato.Stopped, d.State));
             list.startSelectedDownload();
             Assert.True(Ui.Pump(() => rows.All(d => restart ? d.State == Download.Stato.Complete : d.Downloaded > 0)));
             if (!restart)
                 rows[0].pauseDownload();
-            ((ToolStripMenuItem)typeof(MegauploadDownloader).GetField("esciToolStripMenuItem", flags).GetValue(form)).PerformClick();
+            MainWindowTests.Get<ToolStripMenuItem>(form, "esciToolStripMenuItem").PerformClick();
             Assert.True(Ui.Pump(() => form.IsDisposed));
         }
         Assert.Equal(new[] { "a.bin", "b.bin" }, Directory.GetFiles(Settings.Default.downDir).Select(Path.GetFileName).OrderBy(n => n));

@@ -19,7 +19,7 @@ public class MainWindowTests : IDisposable
         Settings.Default.Reset();
     }
 
-    static T Get<T>(object o, string name) =>
+    internal static T Get<T>(object o, string name) =>
         (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
 
     static object Call(object o, string name, params object[] args) =>
